@@ -1,0 +1,25 @@
+using Abp.AutoMapper;
+using AutoMapper.Configuration.Annotations;
+using System.ComponentModel.DataAnnotations;
+
+using CalrivexZero.AppServiceBase;
+
+namespace GartaRix.BasicInfo.StudentHelp.Dto
+{
+    [AutoMapTo(typeof(StudentHelpInfo))]
+    public class StudentHelpCreateDto : CalrivexEntityDto
+    {
+        /// <summary>
+        /// Names longer than 50 characters fail validation before Create runs.
+        /// </summary>
+        [StringLength(50)]
+        public string HelpName { set; get; }
+
+        /// <summary>
+        /// Content is capped at 200 characters.
+        /// </summary>
+        [StringLength(200)]
+        public string HelpContent { set; get; }
+
+    }
+}
