@@ -23,6 +23,7 @@ namespace GartaRix.BasicInfo
 
         [MaxLength(DescriptionMaxLength)]
         public string Description { get; set; }
+        public bool IsEnabled { get; set; }
             
     }
 }

@@ -59,7 +59,7 @@ namespace GartaRix.Configuration
         /// </summary>
         private static string L(string name)
         {
-            return LocalizationHelper.GetSource("CalrivexZero").GetString(name);
+            return LocalizationHelper.GetSource("IwbZero").GetString(name);
         }
     }
 }

@@ -52,7 +52,7 @@ namespace GartaRix.Configuration
         /// </summary>
         private static ILocalizableString L(string name)
         {
-            return new LocalizableString(name, "CalrivexZero");
+            return new LocalizableString(name, "IwbZero");
         }
     }
 }

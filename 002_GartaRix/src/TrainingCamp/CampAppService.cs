@@ -7,23 +7,23 @@ using Abp.Application.Services.Dto;
 using Abp.Domain.Repositories;
 using GartaRix.BaseInfo;
 using GartaRix.TrainingCamp.Dto;
-using CalrivexZero.AppServiceBase;
+using IwbZero.AppServiceBase;
 using Abp.Extensions;
 using System.Threading.Tasks;
 using Abp.Authorization;
 using Abp.AutoMapper;
-using CalrivexZero.Auditing;
+using IwbZero.Auditing;
 using Abp.Domain.Uow;
 using WeEngine.ModelInfo;
 using Microsoft.AspNet.SignalR;
 using GartaRix.ViewModel;
 using System.Web.Mvc;
 using Abp.Configuration;
-using CalrivexZero.MathModel;
+using IwbZero.MathModel;
 using Abp.Collections.Extensions;
 using GartaRix.Configuration.Setting;
-using CalrivexZero.ToolCommon;
-using CalrivexZero.ToolCommon.StringModel;
+using IwbZero.ToolCommon;
+using IwbZero.ToolCommon.StringModel;
 using Abp.Auditing;
 using Abp.Runtime.Caching;
 using Abp.Timing;
@@ -36,7 +36,7 @@ using GartaRix.Configuration.Cache;
 using GartaRix.TrainingCamp.Dto.Package;
 using WeEngine.CommonDto.WeInfo.Dto;
 using GartaRix.WeConstant;
-using CalrivexZero.Authorization.Base;
+using IwbZero.Authorization.Base;
 using GartaRix.DataPackage;
 using GartaRix.BasicInfo.TrainingRoleGroup.Dto;
 
@@ -47,7 +47,7 @@ namespace GartaRix.TrainingCamp
     /// </summary>
     [AbpAuthorize]
     [AuditLog("演练培训营管理")]
-    public class CampAppService : CalrivexAsyncCrudAppService<CampInfo, CampDto, string, CalrivexPagedRequestDto, CampCreateDto, CampUpdateDto>, ICampAppService
+    public class CampAppService : IwbAsyncCrudAppService<CampInfo, CampDto, string, IwbPagedRequestDto, CampCreateDto, CampUpdateDto>, ICampAppService
     {
         public CampAppService(ICacheManager cacheManager,
             IRepository<CampInfo, string> repository,
@@ -169,7 +169,7 @@ namespace GartaRix.TrainingCamp
             // The id is taken from the record id generator before any help rows are written,
             // because those rows reference it as CampNo. The state always starts at Init, whatever
             // the caller sent.
-            input.Id = await AppGuidManager.GetNextRecordIdAsync(DataLibType.Train);
+            input.Id = await AppGuidManager.GetNextRecordIdAsync(DataLibType.Camp);
             input.CampState = (int)CampState.Init;
             if (input.AssessRoleNames.IsEmpty())
                 input.AssessAuto = false;
@@ -240,7 +240,7 @@ namespace GartaRix.TrainingCamp
 
         [DisableAuditing]
         [AbpAuthorize("Pages.TrainMg.CampMg.Query")]
-        public override async Task<PagedResultDto<CampDto>> GetAll(CalrivexPagedRequestDto input)
+        public override async Task<PagedResultDto<CampDto>> GetAll(IwbPagedRequestDto input)
         {
             var query = CreateFilteredQuery(input);
             query = ApplyFilter(query, input);
@@ -419,7 +419,7 @@ namespace GartaRix.TrainingCamp
 
         [AbpAuthorize("Pages.TrainMg.CampMg.Attach")]
         [DisableAuditing]
-        public async Task<PagedResultDto<CampSceneAttachDto>> GetSceneAttaches(CalrivexPagedRequestDto input, string no)
+        public async Task<PagedResultDto<CampSceneAttachDto>> GetSceneAttaches(IwbPagedRequestDto input, string no)
         {
             var entity = await CheckEntity(no);
 
@@ -479,7 +479,7 @@ namespace GartaRix.TrainingCamp
 
         [AbpAuthorize("Pages.TrainMg.CampMg.Attach")]
         [DisableAuditing]
-        public async Task<PagedResultDto<CampAttachDto>> GetAttachFiles(CalrivexPagedRequestDto input, string no)
+        public async Task<PagedResultDto<CampAttachDto>> GetAttachFiles(IwbPagedRequestDto input, string no)
         {
             // Attachments belong to a camp when their SourceKey starts with the camp number, so
             // numbers that share a prefix also match each other's files.
@@ -522,7 +522,7 @@ namespace GartaRix.TrainingCamp
             var packageDetail = GetPackageDetail(entity.PackageNo);
             // Tags coming from the package may repeat, so they are made unique by TagNo and then
             // sorted by it for display.
-            result.AllTags = packageDetail.BehaviorTags.CalrivexDistinct(a => a.TagNo).OrderBy(a => a.TagNo).ToList();
+            result.AllTags = packageDetail.BehaviorTags.IwbDistinct(a => a.TagNo).OrderBy(a => a.TagNo).ToList();
             return result;
         }
         [AbpAuthorize("Pages.TrainMg.CampMg.Tag")]
@@ -556,8 +556,8 @@ namespace GartaRix.TrainingCamp
             return new CampRoleGroupDto
             {
                 CampNo = entity.Id,
-                GroupNos = selectedGroupNos.ToArray(),
-                AllRoleGroups = roleGroupAll
+                GroupNos = selectedGroupNos,
+                AllGroups = roleGroupAll
             };
         }
 

@@ -1,5 +1,5 @@
 using Abp.AutoMapper;
-using AutoMapper;
+using AutoMapper.Configuration.Annotations;
 using System.ComponentModel.DataAnnotations;
 using Abp.Timing;
 using GartaRix.BaseInfo;
@@ -97,7 +97,7 @@ namespace GartaRix.CommonManager.AttachFiles
         /// Comma separated extensions, for example "jpg,png". Used only for the upload check and
         /// never stored.
         /// </summary>
-        [IgnoreMap]
+        [Ignore]
         public string AllowExt { get; set; }
     }
 }

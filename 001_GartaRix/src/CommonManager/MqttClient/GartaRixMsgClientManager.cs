@@ -3,8 +3,8 @@ using Abp.Dependency;
 using Abp.Domain.Repositories;
 using Abp.Domain.Uow;
 using Abp.Runtime.Caching;
-using CalrivexZero.ToolCommon.LogHelpers;
-using CalrivexZero.ToolCommon.StringModel;
+using IwbZero.ToolCommon.LogHelpers;
+using IwbZero.ToolCommon.StringModel;
 using Microsoft.AspNet.SignalR;
 using Microsoft.AspNet.SignalR.Hubs;
 using uPLibrary.Networking.M2Mqtt.Messages;
@@ -20,7 +20,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using WeEngine.CommonDto;
-using CalrivexZero.ToolCommon;
+using IwbZero.ToolCommon;
 using Newtonsoft.Json;
 using WeEngine.ModelInfo;
 using WeEngine.Packages;
@@ -46,7 +46,7 @@ namespace GartaRix.CommonManager.MqttClient
             CacheManager = cacheManager;
             GlRepository = glRepository;
             SceneMapRepository = sceneMapRepository;
-            CalrivexHubContext = GlobalHost.ConnectionManager.GetHubContext<CalrivexHub>();
+            CalrivexHubContext = GlobalHost.ConnectionManager.GetHubContext<IwbHub>();
             // The broker client is static and shared by every instance, so registering again is
             // skipped while it is already connected.
             if (!Client.IsConnected)

@@ -1,8 +1,8 @@
 using Abp.Domain.Entities;
 using Abp.Domain.Repositories;
 using Abp.Runtime.Caching;
-using CalrivexZero.ToolCommon;
-using CalrivexZero.ToolCommon.StringModel;
+using IwbZero.ToolCommon;
+using IwbZero.ToolCommon.StringModel;
 using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;

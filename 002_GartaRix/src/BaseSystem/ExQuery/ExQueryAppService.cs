@@ -5,8 +5,8 @@ using System.Threading.Tasks;
 using System.Web.Mvc;
 using Abp.Auditing;
 using Abp.Domain.Repositories;
-using CalrivexZero.Authorization.Base.Users;
-using CalrivexZero.ToolCommon.StringModel;
+using IwbZero.Authorization.Base.Users;
+using IwbZero.ToolCommon.StringModel;
 using GartaRix.CampPoints.VbOptions.Dto.Enum;
 using GartaRix.TrainingCamp;
 using WeEngine.Statistic;
@@ -18,7 +18,7 @@ namespace GartaRix.BaseSystem.ExQuery
     /// </summary>
     [AllowAnonymous]
     [DisableAuditing]
-    public class ExQueryAppService : CalrivexAppServiceBase, IExQueryAppService
+    public class ExQueryAppService : IwbAppServiceBase, IExQueryAppService
     {
         protected IRepository<UserLoginAttempt, long> _userLoginRepository { get; }
         protected IRepository<CampInfo, string> _campRepository { get; }

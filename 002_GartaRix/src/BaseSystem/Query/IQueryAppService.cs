@@ -9,7 +9,7 @@ using GartaRix.BaseSystem.Users.Dto;
 using GartaRix.BasicInfo.PhoneQuestion.Dto;
 using GartaRix.BasicInfo.TrainingRoleGroup.Dto;
 using GartaRix.Configuration.Cache;
-using GartaRix.TrainingCamp.StepList;
+using static GartaRix.TrainingCamp.StepList;
 using GartaRix.TrainingCampGroup.Dto;
 using GartaRix.TrainingEval.Dto;
 using WeEngine.Packages;

@@ -14,16 +14,16 @@ using Abp.Authorization;
 using Abp.Configuration;
 using Abp.Domain.Repositories;
 using Abp.Runtime.Caching;
-using CalrivexZero.AppServiceBase;
-using CalrivexZero.ToolCommon.LogHelpers;
-using CalrivexZero.ToolCommon.StringModel;
+using IwbZero.AppServiceBase;
+using IwbZero.ToolCommon.LogHelpers;
+using IwbZero.ToolCommon.StringModel;
 using GartaRix.BaseSystem.Query.Dto;
 using GartaRix.BaseSystem.Users.Dto;
 using GartaRix.BasicInfo.PhoneQuestion.Dto;
 using GartaRix.BasicInfo.TrainingRoleGroup.Dto;
 using GartaRix.Configuration.Cache;
 using GartaRix.TrainingCamp.Dto;
-using GartaRix.TrainingCamp.StepList;
+using static GartaRix.TrainingCamp.StepList;
 using GartaRix.TrainingCampGroup.Dto;
 using GartaRix.TrainingEval.Dto;
 using WeEngine.ModelInfo;
@@ -33,7 +33,7 @@ namespace GartaRix.BaseSystem.Query
 {
 	[AbpAllowAnonymous]
 	[DisableAuditing]
-	public class QueryAppService : CalrivexAppServiceBase,IQueryAppService
+	public class QueryAppService : IwbAppServiceBase,IQueryAppService
 	{
 
 		#region #构造函数
@@ -367,7 +367,7 @@ namespace GartaRix.BaseSystem.Query
 		/// </summary>
 		/// <returns></returns>
 		[DisableAuditing]
-		public async Task<PagedResultDto<UserDto>> QueryUsers(CalrivexPagedRequestDto input)
+		public async Task<PagedResultDto<UserDto>> QueryUsers(IwbPagedRequestDto input)
 		{
 			var query = UserRepository.GetAll().Where(a=>a.IsActive);
 

@@ -48,7 +48,7 @@ namespace GartaRix.BasicInfo.PhoneQuestion
         {
             // The id is drawn before the answers are built, because each answer stores it in
             // QuestionNo.
-            input.Id = await AppGuidManager.GetNextRecordIdAsync(DataLibType.Question);
+            input.Id = await AppGuidManager.GetNextRecordIdAsync(DataLibType.PhoneQuestion);
 
             // Whatever Type the caller sends is overwritten, so new questions always start as type
             // 1.

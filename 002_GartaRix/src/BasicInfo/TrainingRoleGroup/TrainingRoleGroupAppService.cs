@@ -7,15 +7,15 @@ using System.Data;
 
 using Abp.Application.Services;
 using Abp.Application.Services.Dto;
-using Abp.IdentityFramework;
 using Abp.Domain.Repositories;
 using Abp.Runtime.Caching;
 using Abp.Authorization;
+using Abp.Auditing;
 
 using GartaRix.BasicInfo.TrainingRole.Dto;
 
-using CalrivexZero.AppServiceBase;
-using CalrivexZero.Auditing;
+using IwbZero.AppServiceBase;
+using IwbZero.Auditing;
 
 using GartaRix;
 using GartaRix.BasicInfo.TrainingRoleGroup.Dto;
@@ -28,7 +28,7 @@ namespace GartaRix.BasicInfo.TrainingRoleGroup
     /// </summary>
     [AbpAuthorize]
     [AuditLog("演练角色组维护")]
-    public class TrainingRoleGroupAppService : CalrivexAsyncCrudAppService<TrainingRoleGroupInfo, TrainingRoleGroupDto, string, CalrivexPagedRequestDto, TrainingRoleGroupCreateDto, TrainingRoleGroupUpdateDto>,
+    public class TrainingRoleGroupAppService : IwbAsyncCrudAppService<TrainingRoleGroupInfo, TrainingRoleGroupDto, string, IwbPagedRequestDto, TrainingRoleGroupCreateDto, TrainingRoleGroupUpdateDto>,
         ITrainingRoleGroupAppService
     {
         public TrainingRoleGroupAppService(ICacheManager cacheManager, IRepository<TrainingRoleGroupInfo, string> repository
@@ -89,7 +89,7 @@ namespace GartaRix.BasicInfo.TrainingRoleGroup
 
             // Ids are drawn here rather than by the database because KeyIsAuto is false, and the
             // id has to exist before the link rows below can reference it.
-            input.Id = await AppGuidManager.GetNextRecordIdAsync(DataLibType.Sgq);
+            input.Id = await AppGuidManager.GetNextRecordIdAsync(DataLibType.TrainRoleGroup);
             if (input.RoleNos != null && input.RoleNos.Any())
             {
                 // Roles keeps a comma-joined copy of the codes on the group row itself, so
@@ -171,7 +171,7 @@ namespace GartaRix.BasicInfo.TrainingRoleGroup
         /// </summary>
         [DisableAuditing]
         [AbpAuthorize("Pages.BasicMg.GroupRoleMg.Query")]
-        public async override Task<PagedResultDto<TrainingRoleGroupDto>> GetAll(CalrivexPagedRequestDto input)
+        public async override Task<PagedResultDto<TrainingRoleGroupDto>> GetAll(IwbPagedRequestDto input)
         {
             var query = CreateFilteredQuery(input);
 

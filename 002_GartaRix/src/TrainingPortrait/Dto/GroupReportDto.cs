@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using Abp.Application.Services.Dto;
 using GartaRix.TrainingCamp;
-using DaldaVio.CommonDto.PortraitDto;
-using DaldaVio.CommonDto.ReportDto;
+using WeEngine.CommonDto.PortraitDto;
+using WeEngine.CommonDto.ReportDto;
 
 namespace GartaRix.TrainingPortrait.Dto
 {

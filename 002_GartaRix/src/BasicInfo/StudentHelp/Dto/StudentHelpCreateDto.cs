@@ -2,12 +2,12 @@ using Abp.AutoMapper;
 using AutoMapper.Configuration.Annotations;
 using System.ComponentModel.DataAnnotations;
 
-using CalrivexZero.AppServiceBase;
+using IwbZero.AppServiceBase;
 
 namespace GartaRix.BasicInfo.StudentHelp.Dto
 {
     [AutoMapTo(typeof(StudentHelpInfo))]
-    public class StudentHelpCreateDto : CalrivexEntityDto
+    public class StudentHelpCreateDto : IwbEntityDto
     {
         /// <summary>
         /// Names longer than 50 characters fail validation before Create runs.

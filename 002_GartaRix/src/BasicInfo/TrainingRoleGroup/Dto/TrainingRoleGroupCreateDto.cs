@@ -4,12 +4,12 @@ using Abp.AutoMapper;
 using AutoMapper.Configuration.Annotations;
 using System.ComponentModel.DataAnnotations;
 
-using CalrivexZero.AppServiceBase;
+using IwbZero.AppServiceBase;
 
 namespace GartaRix.BasicInfo.TrainingRoleGroup.Dto
 {
     [AutoMapTo(typeof(TrainingRoleGroupInfo))]
-    public class TrainingRoleGroupCreateDto : CalrivexEntityDto
+    public class TrainingRoleGroupCreateDto : IwbEntityDto
     {
         /// <summary>
         /// The group name must be present before Create runs.

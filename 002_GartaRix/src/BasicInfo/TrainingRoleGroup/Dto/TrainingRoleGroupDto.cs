@@ -3,7 +3,7 @@ using Abp.Application.Services.Dto;
 using Abp.AutoMapper;
 using AutoMapper.Configuration.Annotations;
 using System.ComponentModel.DataAnnotations;
-using CalrivexZero.AppServiceBase;
+using IwbZero.AppServiceBase;
 
 namespace GartaRix.BasicInfo.TrainingRoleGroup.Dto
 {

@@ -1,0 +1,6 @@
+namespace GartaRix.BaseSystem.Settings.Dto
+{
+    public class SettingCreateDto
+    {
+    }
+}
