@@ -1,10 +1,11 @@
-using System.IO;
+using System;
 using Abp.AspNetCore;
 using Abp.AspNetCore.Dependency;
 using Abp.Dependency;
 using GartaRix.CommonManager.MqttClient;
 using GartaRix.EntityFramework;
 using GartaRix.Hubs;
+using IwbZero.ToolCommon.LogHelpers;
 using Microsoft.AspNet.SignalR;
 using Microsoft.AspNetCore.Authentication.Cookies;
 using Microsoft.AspNetCore.Builder;
@@ -18,7 +19,7 @@ namespace GartaRix.Web
         public static void Main(string[] args)
         {
             var builder = WebApplication.CreateBuilder(args);
-            var connectionString = builder.Configuration.GetConnectionString("Default") ?? "Data Source=GartaRix.db";
+            var connectionString = builder.Configuration.GetConnectionString("Default") ?? System.Configuration.ConfigurationManager.ConnectionStrings["Default"].ConnectionString;
             SchemaInstaller.Install(connectionString);
             builder.Services.AddControllers().AddNewtonsoftJson();
             builder.Services.AddSignalR();
@@ -34,7 +35,14 @@ namespace GartaRix.Web
             app.UseAuthorization();
             app.MapControllers();
             app.MapHub<IwbHub>("/signalr");
-            app.Services.GetRequiredService<GartaRixMsgClientManager>();
+            try
+            {
+                app.Services.GetRequiredService<GartaRixMsgClientManager>();
+            }
+            catch (Exception ex)
+            {
+                LogHelper.LogError(typeof(Program), ex);
+            }
             app.Run();
         }
     }

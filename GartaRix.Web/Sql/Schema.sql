@@ -127,7 +127,7 @@ CREATE TABLE Bs_TrainingRoleGroups (
 );
 CREATE TABLE Bs_TrainingRoles (
     Id text NOT NULL PRIMARY KEY,
-    RoleName text, Description text,
+    RoleName text, Description text, IsEnabled integer NOT NULL DEFAULT 1,
     CreationTime datetime NOT NULL, CreatorUserId integer, LastModificationTime datetime, LastModifierUserId integer,
     IsDeleted integer NOT NULL DEFAULT 0, DeleterUserId integer, DeletionTime datetime
 );

@@ -9,15 +9,15 @@ VALUES (1, 1, 'admin', '系统管理员', 'admin', 'admin@gartarix.local',
 INSERT INTO AbpRoles (Id, Name, DisplayName) VALUES (1, 'Admin', '管理员');
 INSERT INTO AbpRoles (Id, Name, DisplayName) VALUES (2, 'System', '系统');
 
--- application settings (TenantId and UserId NULL)
-INSERT INTO AbpSettings (TenantId, UserId, Name, Value) VALUES (NULL, NULL, 'SYSTEMDOWNLOADPATH', 'Download');
-INSERT INTO AbpSettings (TenantId, UserId, Name, Value) VALUES (NULL, NULL, 'SYSTEMUPLOADFILEEXT', 'jpg,png,mp4,pdf,txt');
-INSERT INTO AbpSettings (TenantId, UserId, Name, Value) VALUES (NULL, NULL, 'SIGONGWULITAG', '对媒体,对上级,对下级,对相关单位|决策力,协调力,研判力,舆论引导力,掌控力');
-INSERT INTO AbpSettings (TenantId, UserId, Name, Value) VALUES (NULL, NULL, 'REPORTTAGLEVEL', '90:优秀,75:良好,60:合格,0:待提高');
-INSERT INTO AbpSettings (TenantId, UserId, Name, Value) VALUES (NULL, NULL, 'EVALCHECKROLE', 'N');
-INSERT INTO AbpSettings (TenantId, UserId, Name, Value) VALUES (NULL, NULL, 'SystemRecordIdPrefix', 'JY');
-INSERT INTO AbpSettings (TenantId, UserId, Name, Value) VALUES (NULL, NULL, 'WEDATACENTERIP', 'http://127.0.0.1:5080/');
-INSERT INTO AbpSettings (TenantId, UserId, Name, Value) VALUES (NULL, NULL, 'WEENGINEIP', 'http://127.0.0.1:5080/');
+-- application settings: with multi-tenancy off ABP reads them as tenant 1's (UserId NULL)
+INSERT INTO AbpSettings (TenantId, UserId, Name, Value) VALUES (1, NULL, 'SYSTEMDOWNLOADPATH', 'Download');
+INSERT INTO AbpSettings (TenantId, UserId, Name, Value) VALUES (1, NULL, 'SYSTEMUPLOADFILEEXT', 'jpg,png,mp4,pdf,txt');
+INSERT INTO AbpSettings (TenantId, UserId, Name, Value) VALUES (1, NULL, 'SIGONGWULITAG', '对媒体,对上级,对下级,对相关单位|决策力,协调力,研判力,舆论引导力,掌控力');
+INSERT INTO AbpSettings (TenantId, UserId, Name, Value) VALUES (1, NULL, 'REPORTTAGLEVEL', '90:优秀,75:良好,60:合格,0:待提高');
+INSERT INTO AbpSettings (TenantId, UserId, Name, Value) VALUES (1, NULL, 'EVALCHECKROLE', 'N');
+INSERT INTO AbpSettings (TenantId, UserId, Name, Value) VALUES (1, NULL, 'SystemRecordIdPrefix', 'JY');
+INSERT INTO AbpSettings (TenantId, UserId, Name, Value) VALUES (1, NULL, 'WEDATACENTERIP', 'http://127.0.0.1:5080/');
+INSERT INTO AbpSettings (TenantId, UserId, Name, Value) VALUES (1, NULL, 'WEENGINEIP', 'http://127.0.0.1:5080/');
 
 -- state lists (CampStateDefinition, CampGroupStateDefinition, PhoneQuestionTypeDefinition, PhoneAnswerTypeDefinition, PortraitRemarkTypeDefinition)
 INSERT INTO Sys_States (TableName, ColumnName, CodeValue, DisplayValue, CreationTime, IsDeleted) VALUES
@@ -47,9 +47,9 @@ INSERT INTO Sys_States (TableName, ColumnName, CodeValue, DisplayValue, Creation
     ('PortraitRemark', 'Type', '6', '手动留痕', '2024-06-01 00:00:00', 0);
 
 -- training roles (no service creates them); ids in the record-id form <prefix><011 = DataLibType.TrainRole><counter>
-INSERT INTO Bs_TrainingRoles (Id, RoleName, Description, CreationTime, CreatorUserId, IsDeleted) VALUES
-    ('JY011000000001', '总指挥', '统筹处置，作出决策', '2024-06-01 00:00:00', 1, 0),
-    ('JY011000000002', '新闻发言人', '对外发布信息，回答记者提问', '2024-06-01 00:00:00', 1, 0),
-    ('JY011000000003', '舆情研判员', '监测并研判舆情走向', '2024-06-01 00:00:00', 1, 0),
-    ('JY011000000004', '协调联络员', '联络上级、下级及相关单位', '2024-06-01 00:00:00', 1, 0),
-    ('JY011000000005', '现场处置员', '负责现场处置与信息回传', '2024-06-01 00:00:00', 1, 0);
+INSERT INTO Bs_TrainingRoles (Id, RoleName, Description, IsEnabled, CreationTime, CreatorUserId, IsDeleted) VALUES
+    ('JY011000000001', '总指挥', '统筹处置，作出决策', 1, '2024-06-01 00:00:00', 1, 0),
+    ('JY011000000002', '新闻发言人', '对外发布信息，回答记者提问', 1, '2024-06-01 00:00:00', 1, 0),
+    ('JY011000000003', '舆情研判员', '监测并研判舆情走向', 1, '2024-06-01 00:00:00', 1, 0),
+    ('JY011000000004', '协调联络员', '联络上级、下级及相关单位', 1, '2024-06-01 00:00:00', 1, 0),
+    ('JY011000000005', '现场处置员', '负责现场处置与信息回传', 1, '2024-06-01 00:00:00', 1, 0);
