@@ -9,6 +9,7 @@ using IwbZero.ToolCommon.LogHelpers;
 using Microsoft.AspNet.SignalR;
 using Microsoft.AspNetCore.Authentication.Cookies;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -26,6 +27,7 @@ namespace GartaRix.Web
             builder.Services.AddAuthentication(CookieAuthenticationDefaults.AuthenticationScheme).AddCookie();
             GartaRixWebModule.ConnectionString = connectionString;
             builder.Services.AddAbpWithoutCreatingServiceProvider<GartaRixWebModule>();
+            builder.Services.Configure<MvcOptions>(o => o.Conventions.Add(new OverloadActionNameConvention()));
             builder.Host.UseCastleWindsor(IocManager.Instance.IocContainer);
             var app = builder.Build();
             GlobalHost.SetServiceProvider(app.Services);

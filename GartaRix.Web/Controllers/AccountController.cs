@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using Abp.AspNetCore.Mvc.Controllers;
 using Abp.Authorization.Users;
 using Abp.Domain.Repositories;
+using Abp.Domain.Uow;
 using Abp.Runtime.Security;
 using Abp.UI;
 using GartaRix.Authorization.Users;
@@ -36,6 +37,7 @@ namespace GartaRix.Web.Controllers
         }
 
         [HttpPost]
+        [UnitOfWork(isTransactional: false)] // a refused login throws: its attempt row must stay saved
         public async Task<object> Login([FromBody] LoginInput input)
         {
             var user = _userRepository.GetAll().FirstOrDefault(a => a.UserName == input.UserName);
@@ -68,6 +70,11 @@ namespace GartaRix.Web.Controllers
             }
             var principal = new ClaimsPrincipal(new ClaimsIdentity(claims, CookieAuthenticationDefaults.AuthenticationScheme));
             await HttpContext.SignInAsync(CookieAuthenticationDefaults.AuthenticationScheme, principal);
+            // the request has no claims yet: name the user for IwbSession (ClaimsAbpSession honours Use)
+            using (AbpSession.Use(user.TenantId, user.Id))
+            {
+                await _notificationManager.WelcomeToSystemAsync();
+            }
             return new { user.Id, user.UserName, user.Name };
         }
 

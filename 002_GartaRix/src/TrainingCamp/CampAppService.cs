@@ -427,12 +427,9 @@ namespace GartaRix.TrainingCamp
 
             var packageInfo = GetPackageDetail(entity.PackageNo);
             var scenes = packageInfo.Scenes;
-            // The total is counted before the filter is applied, so it reflects every scene in the
-            // package, not only the filtered ones.
-            int totalCount = scenes.Count;
-
             var query = scenes.AsQueryable();
             scenes = ApplyFilter(query, input).ToList();
+            int totalCount = scenes.Count;
             // Scenes are paged in memory, ordered by scene id. The attachment and question lookups
             // below run only for the scenes on the current page.
             scenes = scenes.OrderBy(a => a.Id).Skip(input.SkipCount).Take(input.MaxResultCount).ToList();

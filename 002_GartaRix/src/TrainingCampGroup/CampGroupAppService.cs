@@ -52,11 +52,11 @@ namespace GartaRix.TrainingCampGroup
         [DisableAuditing]
         public override async Task<List<SelectListItem>> GetSelectList()
         {
-            // Loads every group, but the loop adds none, so only the placeholder item is returned.
             var list =await Repository.GetAllListAsync();
             var items = new List<SelectListItem>() { new SelectListItem() { Text = "请选择...", Value = "", Selected = true } };
             foreach (var item in list)
             {
+                items.Add(new SelectListItem() { Value = item.Id, Text = item.Name });
             }
 
             return items;
@@ -68,6 +68,7 @@ namespace GartaRix.TrainingCampGroup
             var items = "<option value=\"\" selected>请选择...</option>";
             foreach (var item in list)
             {
+                items += "<option value=\"" + System.Net.WebUtility.HtmlEncode(item.Id) + "\">" + System.Net.WebUtility.HtmlEncode(item.Name) + "</option>";
             }
             return items;
         }

@@ -127,13 +127,13 @@ namespace GartaRix.TrainingEval
             else
             {
                 group = await CheckGroup(groupNo, null, true);
-                await WriteLog(group.CampNo, groupNo, group.RoundIndex, "开始演练");
-                groupNos.Add(groupNo);
-                camp = group.CampInfo;
                 if (group.CampGroupState == 2)
                 {
                     CheckErrors($"培训营[{group.Name}]已运行，不能操作！");
                 }
+                await WriteLog(group.CampNo, groupNo, group.RoundIndex, "开始演练");
+                groupNos.Add(groupNo);
+                camp = group.CampInfo;
             }
 
             if (camp == null)

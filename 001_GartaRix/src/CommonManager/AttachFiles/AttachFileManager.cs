@@ -114,7 +114,7 @@ namespace GartaRix.CommonManager.AttachFiles
         {
             // Only the extension is checked, against the setting list. A null fileName gives a
             // file named just ".ext".
-            if (await IsValidFileType(fileExt))
+            if (await IsValidFileType(fileExt, null, false, true))
             {
                 string lcRetVal = this.Base64ToFile(fileInfo, fileName ?? "", fileExt, filePath);
                 if (lcRetVal.StartsWith("error@"))

@@ -270,7 +270,7 @@ namespace GartaRix.CommonManager.Export
                     "INSERT [dbo].[Train_CampGroupLogs] ([CampNo], [GroupNo], [RoundIndex], [LogType], [LogCommand], [LogMessage], [RoleNo], [RoleName], [LogState], [LogScore], [ParentNo], [CreationTime], [CreatorUserId], [ExtendInfo1], [ExtendInfo2], [ExtendInfo3], [ExtendInfo4], [Remark]) VALUES ( N'"
                     + EscapeSql(log.CampNo) + "', "+ (log.GroupNo == null ? "NULL": "N'" + EscapeSql(log.GroupNo) + "'") + ",  "
                     + log.RoundIndex + ",  "
-                    + log.LogType + ", N' "
+                    + log.LogType + ", N'"
                     + EscapeSql(log.LogCommand) + "', N'"
                     + log.LogMessage?.Replace("'", "''")+ "',  N'"
                     + EscapeSql(log.RoleNo) + "', N'"
@@ -364,7 +364,7 @@ namespace GartaRix.CommonManager.Export
             // A camp with no package number exports no attachment rows.
             if (string.IsNullOrEmpty(packageNo)) return;
             var attachFiles = await AttachRepository.GetAllListAsync(a =>
-                a.TableName == "Train" && a.TableName == "CampPackage" && a.SourceKey.StartsWith(packageNo));
+                a.TableName == "Train" && a.ColumnName == "CampPackage" && a.SourceKey.StartsWith(packageNo));
             foreach (var attachFile in attachFiles)
             {
                 SB.AppendLine("INSERT [dbo].[Sys_AttachFiles] ([AttachNo], [TableName], [ColumnName], [SourceKey], [FileTitle], [FileName], [FilePath], [FileType], [FileExt], [Description], [TenantId], [IsDeleted], [DeleterUserId], [DeletionTime], [LastModificationTime], [LastModifierUserId], [CreationTime], [CreatorUserId]) VALUES ( N'"
@@ -376,9 +376,9 @@ namespace GartaRix.CommonManager.Export
                               + EscapeSql(attachFile.FileName) + "', N'"
                               + EscapeSql(attachFile.FilePath) + "', N'"
                               + EscapeSql(attachFile.FileType) + "', N'"
-                              + EscapeSql(attachFile.FileExt) + "', "
-                              + attachFile.Description + ", "
-                              + attachFile.TenantId + ", "
+                              + EscapeSql(attachFile.FileExt) + "', N'"
+                              + EscapeSql(attachFile.Description) + "', "
+                              + (attachFile.TenantId == null ? "NULL" : attachFile.TenantId.ToString()) + ", "
                               + (attachFile.IsDeleted ? "1" : "0") + ", "
                               + (attachFile.DeleterUserId == null ? "NULL" : attachFile.DeleterUserId.ToString()) + ", "
                               + (attachFile.DeletionTime == null ? "NULL" : $"CAST(N'{attachFile.DeletionTime:yyyy-MM-dd HH:mm:ss}' AS DateTime)") + ", "

@@ -313,7 +313,7 @@ namespace GartaRix.Configuration.Cache
         {
             // Tags are split on commas with no trimming, e.g. "a,b" gives ["a","b"]. A missing
             // camp or empty tag text yields null.
-            return await CacheManager.GetCache("CampInfoCache").Get("TAG" + no,
+            return await CacheManager.GetCache("CampInfoCache").GetAsync("TAG" + no,
                 async () =>
                     {
                         CampInfo ci = await rep.FirstOrDefaultAsync(a => a.Id == no);
@@ -374,7 +374,7 @@ namespace GartaRix.Configuration.Cache
         {
             // Key joins camp no and scene no, e.g. "A-C1-S3", so the same scene in different camps
             // is cached separately.
-            return await CacheManager.GetCache("SceneInfoCache").Get("A-" + campNo + "-" + no,
+            return await CacheManager.GetCache("SceneInfoCache").GetAsync("A-" + campNo + "-" + no,
                 async () =>
                 {
                     CampSceneMapInfo smp = await rep.FirstOrDefaultAsync(a => a.CampNo == campNo && a.SceneNo == no);
@@ -400,7 +400,7 @@ namespace GartaRix.Configuration.Cache
                                     attachInfos.Add(new CampAttachDto()
                                     {
                                         AttachNo = aNo,
-                                        CampNo = no,
+                                        CampNo = campNo,
                                         FileType = info.FileType,
                                         FileTitle = info.FileTitle,
                                         FileName = info.FileName,

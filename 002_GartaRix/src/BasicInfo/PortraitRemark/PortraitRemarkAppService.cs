@@ -59,6 +59,7 @@ namespace GartaRix.BasicInfo.PortraitRemark
             });
             foreach (var schoolModel in schoolList)
             {
+                selectList.Add(new SelectListItem() { Value = schoolModel.Id.ToString(), Text = schoolModel.Name });
             }
 
             return selectList;
@@ -71,6 +72,7 @@ namespace GartaRix.BasicInfo.PortraitRemark
             string selectStr = "<option value=\"\" selected>请选择...</option>";
             foreach (var schoolModel in schoolList)
             {
+                selectStr += "<option value=\"" + schoolModel.Id + "\">" + System.Net.WebUtility.HtmlEncode(schoolModel.Name) + "</option>";
             }
             return selectStr;
         }
@@ -187,14 +189,14 @@ namespace GartaRix.BasicInfo.PortraitRemark
             if (type == 5)
             {
                 // Log entries are shaped as remark DTOs. Id 0 marks them as not being stored
-                // presets, and RemarkType is set to 6 whatever type was asked for.
+                // presets.
                 remarkList =await GlRepository.GetAll().Where(a => a.GroupNo == no && a.LogType == 5)
                     .Select(a => new PortraitRemarkDto()
                     {
                         Id = 0,
                         Name = "专家评语",
                         RemarkContent = a.LogMessage,
-                        RemarkType = 6
+                        RemarkType = 5
                     }).ToListAsync();
             }
             else {

@@ -52,9 +52,9 @@ namespace GartaRix.BasicInfo.StudentHelp
         public async override Task<List<System.Web.Mvc.SelectListItem>> GetSelectList()
         {
 
-            // The help list is loaded, but only the placeholder entry is returned.
             List<StudentHelpInfo> list = await Repository.GetAllListAsync();
             List<System.Web.Mvc.SelectListItem> selectList = new List<System.Web.Mvc.SelectListItem>() { new System.Web.Mvc.SelectListItem() { Text = "请选择...", Value = "", Selected = true } };
+            foreach (StudentHelpInfo info in list) selectList.Add(new System.Web.Mvc.SelectListItem() { Value = info.Id, Text = info.HelpName });
             return selectList;
         }
         /// <summary>
@@ -64,8 +64,8 @@ namespace GartaRix.BasicInfo.StudentHelp
         public async override Task<string> GetSelectStr()
         {
             List<StudentHelpInfo> list = await Repository.GetAllListAsync();
-            // The markup holds only the blank placeholder option, whatever rows exist.
             string selectStr = "<option value=\"\" selected>请选择...</option>";
+            foreach (StudentHelpInfo info in list) selectStr += "<option value=\"" + System.Net.WebUtility.HtmlEncode(info.Id) + "\">" + System.Net.WebUtility.HtmlEncode(info.HelpName) + "</option>";
             return selectStr;
         }
 

@@ -215,8 +215,7 @@ namespace GartaRix.BasicInfo.TrainingRoleGroup
         public async override Task<TrainingRoleGroupDto> GetDto(EntityDto<string> input)
         {
             var entity = await GetEntity(input);
-            // Unlike GetAll, this maps without Map2Dto, so RoleNos and RoleNames come back empty.
-            return MapToEntityDto(entity);
+            return entity == null ? null : Map2Dto(entity);
         }
         /// <summary>
         /// 获取某个实体传输对象(只接受主键作为参数)
@@ -226,7 +225,7 @@ namespace GartaRix.BasicInfo.TrainingRoleGroup
         public async override Task<TrainingRoleGroupDto> GetDtoById(string id)
         {
             var entity = await GetEntityById(id);
-            return MapToEntityDto(entity);
+            return entity == null ? null : Map2Dto(entity);
         }
         /// <summary>
         /// 通过系统编码获取实体
@@ -236,7 +235,7 @@ namespace GartaRix.BasicInfo.TrainingRoleGroup
         public async override Task<TrainingRoleGroupDto> GetDtoByNo(string no)
         {
             var entity = await GetEntityByNo(no);
-            return MapToEntityDto(entity);
+            return entity == null ? null : Map2Dto(entity);
         }
         /// <summary>
         /// 获取某个实体
