@@ -28,18 +28,24 @@ namespace GartaRix.EntityFramework
         }
 
         public GartaRixDbContext()
-            : base("name=" + IwbConsts.ConnectionStringName)
+            : this("name=" + IwbConsts.ConnectionStringName)
         {
         }
 
+        /// <summary>
+        /// Lazy loading is off: the only virtual navigations are ABP's CreatorUser/LastModifierUser/DeleterUser, and a page
+        /// that gets an entity (GetEntityById) would load them while the response is written, after the unit of work ended.
+        /// </summary>
         public GartaRixDbContext(string nameOrConnectionString)
             : base(nameOrConnectionString)
         {
+            Configuration.LazyLoadingEnabled = false;
         }
 
         public GartaRixDbContext(DbConnection existingConnection, bool contextOwnsConnection)
             : base(existingConnection, contextOwnsConnection)
         {
+            Configuration.LazyLoadingEnabled = false;
         }
 
         public DbSet<User> Users { get; set; }

@@ -74,7 +74,8 @@ namespace Abp.EntityFramework
                     case EntityState.Deleted:
                         if (entity is ISoftDelete softDelete)
                         {
-                            entry.State = EntityState.Unchanged;
+                            // EF6 nulls a deleted row's foreign keys (e.g. a group's CampNo): take the stored values back first
+                            entry.Reload();
                             softDelete.IsDeleted = true;
                             entry.State = EntityState.Modified;
                             SetDeletionAudit(entity, userId);

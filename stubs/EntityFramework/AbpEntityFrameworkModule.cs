@@ -2,6 +2,7 @@
 using System;
 using System.Data.Entity;
 using System.Linq;
+using Abp.Application.Services;
 using Abp.Configuration.Startup;
 using Abp.Dependency;
 using Abp.Domain.Entities;
@@ -28,6 +29,9 @@ namespace Abp.EntityFramework
         public override void PreInitialize()
         {
             Configuration.ReplaceService<IUnitOfWork, EfUnitOfWork>(DependencyLifeStyle.Transient);
+            // ABP 10 names no conventional unit-of-work types; old ABP made every repository and application service one,
+            // so a manager called outside a request (AttachFileManager, ExportManger) still gets a unit of work per call.
+            Configuration.UnitOfWork.ConventionalUowSelectors.Add(type => typeof(IRepository).IsAssignableFrom(type) || typeof(IApplicationService).IsAssignableFrom(type));
         }
 
         public override void Initialize()

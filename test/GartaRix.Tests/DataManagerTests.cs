@@ -46,11 +46,8 @@ namespace GartaRix.Tests
         {
             var key = Data.Unique("P001_S01_");
             var upload = new AttachFileCreateDto("Train", "CampPackage", key, "aGVsbG8=", "brief", "txt", "txt,pdf") { FileTitle = "简报" };
-            var row = await Data.InUow(_host, async () =>
-            {
-                await _host.Resolve<IAttachFileManager>().FileUpload(upload);
-                return await _host.Resolve<IRepository<SysAttachFile>>().FirstOrDefaultAsync(a => a.SourceKey == key);
-            });
+            await _host.Resolve<IAttachFileManager>().FileUpload(upload);
+            var row = await _host.Resolve<IRepository<SysAttachFile>>().FirstOrDefaultAsync(a => a.SourceKey == key);
             Assert.Matches("^JY101[0-9]{9}$", row.AttachNo);
             Assert.Matches("^/Download/Train/CampPackage/brief-[0-9]{15}\\.txt$", row.FilePath);
             Assert.Equal(("简报", "txt"), (row.FileTitle, row.FileExt));
@@ -72,9 +69,9 @@ namespace GartaRix.Tests
 
             var file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", "Guids.iwbx");
             string lastId = null;
-            for (var i = 0; i < 150 && lastId != (Counter(attach) + 1).ToString(); i++)
+            for (var i = 0; i < 100 && lastId != (Counter(attach) + 1).ToString(); i++)
             {
-                await Task.Delay(500);
+                await Task.Delay(200);
                 var xml = new XmlDocument();
                 try
                 {
@@ -121,7 +118,7 @@ namespace GartaRix.Tests
         public async Task J34_Export_A_Camp_As_Sql()
         {
             var campNo = await Data.NewCamp(_host, 2);
-            var path = await Data.InUow(_host, () => _host.Resolve<ExportManger>().ExportSql(campNo));
+            var path = await _host.Resolve<ExportManger>().ExportSql(campNo);
             Assert.Equal("Download/Sql/" + campNo + ".sql", path);
             var lines = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, path));
             Assert.Equal(new[] { "USE [We_AppDb_V2.2_Dev]", "GO" }, lines.Take(2));
@@ -129,7 +126,7 @@ namespace GartaRix.Tests
             Assert.Equal(2, lines.Count(l => l.StartsWith("INSERT") && l.Contains("Train_CampGroups") && l.Contains("N'" + campNo + "_00")));
             Assert.Equal(lines.Count(l => l.StartsWith("INSERT")), lines.Count(l => l == "GO") - 1);
 
-            var unknown = await Assert.ThrowsAsync<UserFriendlyException>(() => Data.InUow(_host, () => _host.Resolve<ExportManger>().ExportSql("none")));
+            var unknown = await Assert.ThrowsAsync<UserFriendlyException>(() => _host.Resolve<ExportManger>().ExportSql("none"));
             Assert.Equal("培训营不存在！", unknown.Message);
         }
 

@@ -5,7 +5,7 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using Abp.Domain.Repositories;
 using Abp.Domain.Uow;
-using GartaRix.BasicInfo;
+using GartaRix.TrainingCamp;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -125,7 +125,7 @@ namespace GartaRix.Tests
             await _host.Ok(Put, "camp", "Update", camp);
             Assert.Equal(new[] { help2 }, await HelpsOf(id));
 
-            foreach (var get in new[] { "GetDto?id=", "GetDtoById?id=", "GetDtoByNo?no=" })
+            foreach (var get in new[] { "GetDto?id=", "GetDtoById?id=", "GetDtoByNo?no=", "GetEntity?id=", "GetEntityById?id=", "GetEntityByNo?no=" })
             {
                 Assert.Equal((string)camp["name"], (string)(await _host.Ok(Get, "camp", get + id))["name"]);
             }
@@ -140,9 +140,9 @@ namespace GartaRix.Tests
         public async Task J03_Group_Splits_A_Camp()
         {
             var campNo = await Data.NewCamp(_host);
-            Assert.Equal("", (string)await _host.Ok(Get, "camp", "CheckCampGroup", "no=" + campNo));
+            Assert.Equal("", (string)await _host.Ok(Post, "camp", "CheckCampGroup?no=" + campNo));
             Assert.Equal("/Train/CampGroup/" + campNo, (string)await _host.Ok(Post, "camp", "Group", new { campNo, count = 3 }));
-            Assert.Equal("/Train/CampGroup/" + campNo, (string)await _host.Ok(Get, "camp", "CheckCampGroup", "no=" + campNo));
+            Assert.Equal("/Train/CampGroup/" + campNo, (string)await _host.Ok(Post, "camp", "CheckCampGroup?no=" + campNo));
             var groups = await _host.Ok(Get, "campGroup", "GetAll", "maxResultCount=100&keyWords=" + campNo);
             Assert.Equal(new[] { 1, 2, 3 }.Select(i => ($"{campNo}_00{i}", $"第{i}组", 1, campNo)),
                 groups["items"].Select(g => ((string)g["id"], (string)g["name"], (int)g["campGroupState"], (string)g["campNo"])));
@@ -213,7 +213,7 @@ namespace GartaRix.Tests
             Assert.Contains($"<option  value=\"{question}\" title=\"现场情况如何？\" >", (string)await _host.Ok(Get, "query", "GetQuestionsSelectStr"));
             Assert.Contains("<option  value=\"1\"  >系统管理员</option>", (string)await _host.Ok(Get, "query", "GetUserSelectStr"));
             Assert.Contains("系统管理员", (await _host.Ok(Get, "query", "GetUserSelectList")).Select(i => (string)i["text"]));
-            var users = await _host.Ok(Get, "query", "QueryUsers", "maxResultCount=10&keyWords=admin");
+            var users = await _host.Ok(Post, "query", "QueryUsers", new { maxResultCount = 10, keyWords = "admin" });
             Assert.Contains("admin", users["items"].Select(u => (string)u["userName"]));
         }
 
@@ -249,23 +249,25 @@ namespace GartaRix.Tests
         [Fact]
         public async Task Rule_Soft_Delete_Hides_Rows_Until_The_Filter_Is_Disabled()
         {
-            var help = await Data.NewHelp(_host, "删除后仍在表中");
-            await _host.Ok(Delete, "studentHelp", "Delete?id=" + help);
-            Assert.Equal(JTokenType.Null, (await _host.Ok(Get, "studentHelp", "GetDtoById?id=" + help)).Type);
-            Assert.DoesNotContain(help, (string)await _host.Ok(Get, "studentHelp", "GetSelectStr"));
+            var campNo = await Data.NewCamp(_host, 1);
+            var groupNo = campNo + "_001";
+            await _host.Ok(Delete, "campGroup", "Delete?id=" + groupNo);
+            Assert.Equal(JTokenType.Null, (await _host.Ok(Get, "campGroup", "GetDtoById?id=" + groupNo)).Type);
+            Assert.Equal($"<option  value=\"\" selected >请选择培训营分组...</option>", (string)await _host.Ok(Get, "query", "GetCampGroupSelectStr", "no=" + campNo));
+            // CheckCampGroup counts deleted groups too
+            Assert.Equal("/Train/CampGroup/" + campNo, (string)await _host.Ok(Post, "camp", "CheckCampGroup?no=" + campNo));
 
-            var repository = _host.Resolve<IRepository<StudentHelpInfo, string>>();
+            var repository = _host.Resolve<IRepository<CampGroupInfo, string>>();
             var (hidden, row) = await Data.InUow(_host, async () =>
             {
-                var unitOfWork = _host.Resolve<IUnitOfWorkManager>().Current;
-                var before = await repository.FirstOrDefaultAsync(help);
-                using (unitOfWork.DisableFilter(AbpDataFilters.SoftDelete))
+                var before = await repository.FirstOrDefaultAsync(groupNo);
+                using (_host.Resolve<IUnitOfWorkManager>().Current.DisableFilter(AbpDataFilters.SoftDelete))
                 {
-                    return (before, await repository.FirstOrDefaultAsync(help));
+                    return (before, await repository.FirstOrDefaultAsync(groupNo));
                 }
             });
             Assert.Null(hidden);
-            Assert.Equal((true, 1L), (row.IsDeleted, row.DeleterUserId.GetValueOrDefault()));
+            Assert.Equal((true, 1L, campNo, 1L), (row.IsDeleted, row.DeleterUserId.GetValueOrDefault(), row.CampNo, row.CreatorUserId.GetValueOrDefault()));
             Assert.NotNull(row.DeletionTime);
         }
 

@@ -85,6 +85,7 @@ namespace GartaRix.Tests
             var g = drill.GroupNos[0];
             var camp = await _host.Ok(Get, "camp", "GetDtoById", "id=" + drill.CampNo);
             Assert.Equal((int)CampState.Running, (int)camp["campState"]);
+            Assert.NotNull((DateTime?)camp["startDate"]);
             Assert.Equal("1_1", (string)(await _host.Ok(Get, "query", "GetCampStep", "no=" + drill.CampNo))["id"]);
             Assert.Equal(drill.GroupNos, Drill.Rows<GroupLogInfo>(_host, q => q.Where(a => a.CampNo == drill.CampNo && a.LogCommand == "开始演练"))
                 .Select(l => l.GroupNo).OrderBy(n => n));
@@ -115,10 +116,11 @@ namespace GartaRix.Tests
 
             await _host.Ok(Post, "eval", $"NextRound?campNo={drill.CampNo}&groupNo={g}");
             await Drill.WaitAsync(_host, g, d => (int)d["roundIndex"] == 2, "round 2");
+            Assert.Equal(2, Drill.Rows<CampGroupInfo>(_host, q => q.Where(a => a.Id == g)).Single().RoundIndex);
             Assert.Equal("2_1", (string)(await _host.Ok(Get, "query", "GetCampStep", "no=" + drill.CampNo))["id"]);
 
-            await _host.Ok(Post, "eval", "UpdateStep", new { campNo = drill.CampNo, stepId = "0_5" });
-            await _host.Ok(Post, "eval", "UpdateStep", new { campNo = drill.CampNo, stepId = "9_9" });
+            await _host.Ok(HttpMethod.Put, "eval", "UpdateStep", new { campNo = drill.CampNo, stepId = "0_5" });
+            await _host.Ok(HttpMethod.Put, "eval", "UpdateStep", new { campNo = drill.CampNo, stepId = "9_9" });
             Assert.Equal(new[] { "0_1", "1_1", "2_1", "0_5" }, Drill.Rows<GroupLogInfo>(_host, q => q.Where(a => a.CampNo == drill.CampNo && a.LogCommand == "演练阶段更新").OrderBy(a => a.Id))
                 .Select(l => (string)JObject.Parse(l.LogMessage)["Id"]));
 

@@ -78,14 +78,14 @@ namespace GartaRix.Tests
             var path = await InUow(() => _host.Resolve<ExportManger>().ExportSql(camp.CampNo));
             var sql = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, path));
 
-            Assert.Contains(", 5, N'专家评语', N'处置得当'", sql);
+            Assert.Contains(" 5, N'专家评语', N'处置得当', ", sql);
             var row = sql.Split('\n').Single(l => l.StartsWith("INSERT [dbo].[Sys_AttachFiles]") && l.Contains("N'" + attach.AttachNo + "'"));
             Assert.Contains("N'txt', N'O''Neil的预案', " + (attach.TenantId == null ? "NULL" : attach.TenantId.ToString()) + ", 0, ", row);
         }
 
         #endregion
 
-        #region AttachFileManager (A12)
+        #region AttachFileManager.FileUpload (A12, and the message of its refusal)
 
         [Fact]
         public async Task FileUpload_Of_Base64_Checks_The_Extension_Against_The_Setting()
@@ -93,22 +93,23 @@ namespace GartaRix.Tests
             var manager = _host.Resolve<IAttachFileManager>();
             var data = Convert.ToBase64String(Encoding.UTF8.GetBytes("hello"));
             var allowed = await InUow(() => _host.Resolve<ISettingManager>().GetSettingValueAsync("SYSTEMUPLOADFILEEXT"));
+            var name = "note" + Guid.NewGuid().ToString("N");
 
             var refused = await Assert.ThrowsAsync<UserFriendlyException>(() => InUow(async () =>
             {
-                await manager.FileUpload(data, "Download/SlipTests", "note", "exe");
+                await manager.FileUpload(data, "Download/SlipTests", name, "exe");
                 return 0;
             }));
-            Assert.Contains("note.exe", refused.Message);
+            Assert.Contains(name + ".exe", refused.Message);
             Assert.Contains(allowed, refused.Message);
-            Assert.False(File.Exists(Path.Combine(AppContext.BaseDirectory, "Download/SlipTests/note.exe")));
+            Assert.False(File.Exists(Path.Combine(AppContext.BaseDirectory, "Download/SlipTests/" + name + ".exe")));
 
             await InUow(async () =>
             {
-                await manager.FileUpload(data, "Download/SlipTests", "note", "txt");
+                await manager.FileUpload(data, "Download/SlipTests", name, "txt");
                 return 0;
             });
-            Assert.Equal("hello", File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Download/SlipTests/note.txt")));
+            Assert.Equal("hello", File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Download/SlipTests/" + name + ".txt")));
         }
 
         #endregion
@@ -191,12 +192,12 @@ namespace GartaRix.Tests
         {
             var camp = await Drill.CreateAsync(_host, 1, false);
             var listed = (await _host.Ok(Get, "trainingRoleGroup", "GetAll", "maxResultCount=1000"))["items"].Single(g => (string)g["id"] == camp.RoleGroupNo);
-            var expected = (new[] { "JY011000000001", "JY011000000002" }, (string)listed["roleNames"]);
-            Assert.NotEmpty(expected.Item2);
+            Assert.NotEmpty((string)listed["roleNames"]);
             foreach (var (action, query) in new[] { ("GetDto", "id="), ("GetDtoById", "id="), ("GetDtoByNo", "no=") })
             {
                 var dto = await _host.Ok(Get, "trainingRoleGroup", action, query + camp.RoleGroupNo);
-                Assert.Equal(expected, (dto["roleNos"].Select(n => (string)n).OrderBy(n => n).ToArray(), (string)dto["roleNames"]));
+                Assert.Equal(new[] { "JY011000000001", "JY011000000002" }, dto["roleNos"].Select(n => (string)n).OrderBy(n => n));
+                Assert.Equal((string)listed["roleNames"], (string)dto["roleNames"]);
             }
         }
 
@@ -223,7 +224,7 @@ namespace GartaRix.Tests
         [Fact]
         public async Task Role_Logs_Carry_Their_Ids()
         {
-            var camp = await Drill.CreateAsync(_host, 1, false);
+            var camp = await Drill.StartAsync(_host, 1);
             var g = camp.GroupNos[0];
             await _host.Ok(Post, "eval", "SaveOperationScene", new { groupNo = g, behaviorRole = "指挥长", behaviorWord = "发布预警" });
             await _host.Ok(Post, "eval", "SaveOperationScene", new { groupNo = g, behaviorRole = "副指挥长", behaviorWord = "原地待命" });

@@ -505,6 +505,7 @@ namespace GartaRix.TrainingEval
                 if (gs != null)
                 {
                     await Task.Delay(10000);
+                    using var uow = UnitOfWorkManager.Begin();
                     var runningInfo = await CacheMangerEx.GetGroupRunningInfo(CacheManager, group.Id, GroupRepository);
 
                     gs.SystemScore = runningInfo.FullScore != 0
@@ -512,6 +513,7 @@ namespace GartaRix.TrainingEval
                         : 0;
 
                     await GsRepository.UpdateAsync(gs);
+                    await uow.CompleteAsync();
                 }
             });
         }
@@ -1144,6 +1146,7 @@ namespace GartaRix.TrainingEval
                 .OrderByDescending(a => a.Id)
                 .Select(a => new GroupRoleLogDto
                 {
+                    Id = a.Id,
                     GroupNo = no,
                     Role = a.RoleName,
                     Word = a.LogMessage,

@@ -5,9 +5,10 @@ namespace IwbZero.ToolCommon.StringModel
 {
     public static class JsonObjectHelper
     {
+        // Only property names: keys of dictionaries (a scene's Variables) are data and stay as they are
         private static readonly JsonSerializerSettings CamelCaseSettings = new JsonSerializerSettings
         {
-            ContractResolver = new CamelCasePropertyNamesContractResolver()
+            ContractResolver = new DefaultContractResolver { NamingStrategy = new CamelCaseNamingStrategy(false, true) }
         };
 
         /// <summary>

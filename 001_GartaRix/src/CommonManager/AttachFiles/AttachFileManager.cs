@@ -98,7 +98,7 @@ namespace GartaRix.CommonManager.AttachFiles
                 string strExt = string.IsNullOrEmpty(input.AllowExt)
                     ? await SettingManager.GetSettingValueAsync("SYSTEMUPLOADFILEEXT")
                     : input.AllowExt;
-                throw new UserFriendlyException(string.Format(L("FileUploadFileTypeInvalidFormatter"), input.FileName + "." + input.FileExt, strExt));
+                throw new UserFriendlyException(L("FileUploadFileTypeInvalidFormatter", input.FileName + "." + input.FileExt, strExt));
             }
         }
         /// <summary>
@@ -125,7 +125,7 @@ namespace GartaRix.CommonManager.AttachFiles
             else
             {
                 var strExt = await SettingManager.GetSettingValueAsync("SYSTEMUPLOADFILEEXT");
-                throw new UserFriendlyException(string.Format(L("FileUploadFileTypeInvalidFormatter"), fileName + "." + fileExt, strExt));
+                throw new UserFriendlyException(L("FileUploadFileTypeInvalidFormatter", fileName + "." + fileExt, strExt));
             }
         }
         #endregion

@@ -382,13 +382,13 @@ namespace GartaRix.CommonManager.MqttClient
                         TagScoreInfo preRoundTag = groupTags?.FirstOrDefault(a => a.TagNo.Trim() == tagScore.TagNo.Trim());
                         if (preRoundTag != null)
                         {
-                            tagScore.SystemScore = preRoundTag.SystemScore + tagScore.SystemScore;
                             // The correction score stays 0 if the stored value was 0. Otherwise it
-                            // adds the already summed system score, and it is computed before the
+                            // adds this round's system score, and it is computed before the
                             // cap below. Example: stored system 3, stored correction 5, this round
-                            // 4 gives system 7 and correction 12. With a total of 6, system is
-                            // then capped to 6 while correction stays 12.
+                            // 4 gives system 7 and correction 9. With a total of 6, system is
+                            // then capped to 6 while correction stays 9.
                             tagScore.CorrectionScore = preRoundTag.CorrectionScore == 0 ? 0 : preRoundTag.CorrectionScore + tagScore.SystemScore;
+                            tagScore.SystemScore = preRoundTag.SystemScore + tagScore.SystemScore;
                             // Caps the accumulated system score at the tag's total score.
                             tagScore.SystemScore = tagScore.SystemScore > tagScore.TotalScore ? tagScore.TotalScore : tagScore.SystemScore;
                         }
