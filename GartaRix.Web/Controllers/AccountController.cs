@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Security.Claims;
 using System.Threading.Tasks;
 using Abp.AspNetCore.Mvc.Controllers;
@@ -40,7 +39,7 @@ namespace GartaRix.Web.Controllers
         [UnitOfWork(isTransactional: false)] // a refused login throws: its attempt row must stay saved
         public async Task<object> Login([FromBody] LoginInput input)
         {
-            var user = _userRepository.GetAll().FirstOrDefault(a => a.UserName == input.UserName);
+            var user = await _userRepository.FirstOrDefaultAsync(a => a.UserName == input.UserName);
             var result = user == null ? AbpLoginResultType.InvalidUserNameOrEmailAddress
                 : !user.IsActive ? AbpLoginResultType.UserIsNotActive
                 : new PasswordHasher<User>().VerifyHashedPassword(user, user.Password, input.Password ?? "") == PasswordVerificationResult.Failed

@@ -12,9 +12,9 @@ namespace GartaRix.EntityFramework
         /// <summary>
         /// Does nothing when the database already has the tables (Sys_States is looked for).
         /// </summary>
-        public static void Install(string connectionString, string sqlFolder = null)
+        public static void Install(string connectionString)
         {
-            sqlFolder = sqlFolder ?? Path.Combine(AppContext.BaseDirectory, "Sql");
+            var sqlFolder = Path.Combine(AppContext.BaseDirectory, "Sql");
             using (var conn = new SQLiteConnection(connectionString))
             {
                 conn.Open();

@@ -19,6 +19,7 @@ using MQTTnet;
 using MQTTnet.Protocol;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using WeEngine.Message;
 
 namespace WeStandIn
 {
@@ -98,7 +99,7 @@ namespace WeStandIn
                 {
                     handler(c, text.Trim().StartsWith("{") ? JObject.Parse(text) : new JObject(), (run, type, content) =>
                     {
-                        var message = new { Type = type, RunningId = run.Id, Content = content as string ?? JsonConvert.SerializeObject(content), TargetClientId = run.Target };
+                        var message = new WeMessage { Type = type, RunningId = run.Id, Content = content as string ?? JsonConvert.SerializeObject(content), TargetClientId = run.Target };
                         messages.Add(($"{run.Target}/{type}/{_config["EngineClientId"]}", JsonConvert.SerializeObject(message)));
                     });
                     foreach (var m in messages)
@@ -387,19 +388,6 @@ namespace WeStandIn
         {
             return (string)e.Attribute(name);
         }
-    }
-
-    public enum MessageType
-    {
-        Start = 1,
-        End = 2,
-        RunningInfo = 3,
-        RoundScore = 4,
-        Scene = 5,
-        Guide = 6,
-        Environment = 7,
-        MatchSuccess = 8,
-        CommonMessage = 9
     }
 
     // The run tree: property names of WeEngine.Packages (PackageDataNode, RoundDataNode, BlockDataNode, FlowDataNode,

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
-using System.Threading;
 using System.Threading.Tasks;
 using System.Data.Entity;
 using Abp.Domain.Uow;
@@ -31,7 +30,6 @@ namespace GartaRix.Tests
         public const string PackageNo = "P001";
         public const string AssessRoles = "指挥长,副指挥长";
         public const string Tags = "研判力,决策力,协调力";
-        private static int _count;
 
         /// <param name="beforeStart">runs on the approved camp (its no) before the groups are made ready, e.g. to map scenes</param>
         public static async Task<DrillInfo> StartAsync(HostFixture host, int groups = 2, Func<string, Task> beforeStart = null)
@@ -53,11 +51,9 @@ namespace GartaRix.Tests
         /// <summary>A camp on P001 with <paramref name="groups"/> groups in state 1; approved (tags, role plan, state 2) if asked.</summary>
         public static async Task<DrillInfo> CreateAsync(HostFixture host, int groups, bool approve)
         {
-            var name = "内涝演练" + Interlocked.Increment(ref _count) + "-" + Guid.NewGuid().ToString("N").Substring(0, 6);
-            await host.Ok(HttpMethod.Post, "trainingRoleGroup", "Create",
-                new { roleGroupName = name, description = "", roleNos = new[] { "JY011000000001", "JY011000000002" } });
-            var roleGroupNo = (string)(await host.Ok(HttpMethod.Get, "trainingRoleGroup", "GetAll", "maxResultCount=1000"))["items"]
-                .First(g => (string)g["roleGroupName"] == name)["id"];
+            var name = Data.Unique("内涝演练");
+            var roleGroupNo = await Data.Create(host, "trainingRoleGroup", "roleGroupName",
+                new JObject { ["roleGroupName"] = name, ["description"] = "", ["roleNos"] = new JArray("JY011000000001", "JY011000000002") });
 
             var camp = new JObject
             {
@@ -65,9 +61,7 @@ namespace GartaRix.Tests
                 ["planDate"] = "2024-06-01", ["assessRoleNames"] = AssessRoles, ["assessAuto"] = true, ["roundScore"] = 100,
                 ["variable"] = "", ["stuHelp"] = ""
             };
-            await host.Ok(HttpMethod.Post, "camp", "Create", camp);
-            var campNo = (string)(await host.Ok(HttpMethod.Get, "camp", "GetAll", "maxResultCount=1000"))["items"]
-                .First(c => (string)c["name"] == name)["id"];
+            var campNo = await Data.Create(host, "camp", "name", camp);
 
             if (approve)
             {
