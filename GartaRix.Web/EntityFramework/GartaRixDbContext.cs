@@ -1,5 +1,4 @@
 using System.ComponentModel.DataAnnotations.Schema;
-using System.Data.Common;
 using System.Data.Entity;
 using Abp.Configuration;
 using Abp.EntityFramework;
@@ -8,7 +7,6 @@ using GartaRix.Authorization.Roles;
 using GartaRix.Authorization.Users;
 using GartaRix.BaseInfo;
 using GartaRix.BasicInfo;
-using GartaRix.Configuration;
 using GartaRix.MultiTenancy;
 using GartaRix.TrainingCamp;
 using IwbZero.Authorization.Base.SystemInfo;
@@ -22,28 +20,12 @@ namespace GartaRix.EntityFramework
     [DbConfigurationType(typeof(GartaRixDbConfiguration))]
     public class GartaRixDbContext : AbpDbContext
     {
-        static GartaRixDbContext()
-        {
-            Database.SetInitializer<GartaRixDbContext>(null);
-        }
-
-        public GartaRixDbContext()
-            : this("name=" + IwbConsts.ConnectionStringName)
-        {
-        }
-
         /// <summary>
         /// Lazy loading is off: the only virtual navigations are ABP's CreatorUser/LastModifierUser/DeleterUser, and a page
         /// that gets an entity (GetEntityById) would load them while the response is written, after the unit of work ended.
         /// </summary>
         public GartaRixDbContext(string nameOrConnectionString)
             : base(nameOrConnectionString)
-        {
-            Configuration.LazyLoadingEnabled = false;
-        }
-
-        public GartaRixDbContext(DbConnection existingConnection, bool contextOwnsConnection)
-            : base(existingConnection, contextOwnsConnection)
         {
             Configuration.LazyLoadingEnabled = false;
         }

@@ -1,5 +1,4 @@
 // Stand-in for Abp.EntityFramework (not served): EF6 DbContext base that fills ABP's audit fields and soft-deletes.
-using System.Data.Common;
 using System.Data.Entity;
 using System.Linq;
 using System.Threading;
@@ -17,12 +16,6 @@ namespace Abp.EntityFramework
 
         protected AbpDbContext(string nameOrConnectionString)
             : base(nameOrConnectionString)
-        {
-            AbpSession = NullAbpSession.Instance;
-        }
-
-        protected AbpDbContext(DbConnection existingConnection, bool contextOwnsConnection)
-            : base(existingConnection, contextOwnsConnection)
         {
             AbpSession = NullAbpSession.Instance;
         }
