@@ -6,6 +6,8 @@ using System.Threading.Tasks;
 using System.Data.Entity;
 using Abp.Domain.Uow;
 using Abp.EntityFramework;
+using MQTTnet;
+using Newtonsoft.Json;
 using GartaRix.EntityFramework;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -96,6 +98,21 @@ namespace GartaRix.Tests
             }
             Assert.Fail($"group {groupNo} did not reach {what}: {group}");
             return null;
+        }
+
+        /// <summary>A client on the broker that plays the engine towards the bridge.</summary>
+        public static async Task<IMqttClient> EngineClientAsync()
+        {
+            var mqtt = new MqttClientFactory().CreateMqttClient();
+            await mqtt.ConnectAsync(new MqttClientOptionsBuilder().WithTcpServer("127.0.0.1", 1883).WithClientId("Tests-" + Guid.NewGuid().ToString("N")).Build());
+            return mqtt;
+        }
+
+        /// <summary>Publishes the engine's RoundScore of round 1 (round score 8) with one tag score to the bridge.</summary>
+        public static Task RoundScore(IMqttClient mqtt, string groupNo, object tagScore)
+        {
+            var content = new { RoundIndex = 1, RoundScore = 8, TagScores = new[] { tagScore }, KeyWords = "" };
+            return mqtt.PublishStringAsync("GartaRix/RoundScore/WeEngine", JsonConvert.SerializeObject(new { Type = 4, RunningId = groupNo, Content = JsonConvert.SerializeObject(content) }));
         }
 
         /// <summary>Reads rows of a table in a unit of work of its own (to check what MQTT handlers wrote).</summary>

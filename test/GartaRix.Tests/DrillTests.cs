@@ -7,7 +7,6 @@ using Abp.Runtime.Caching;
 using GartaRix.Configuration.Cache;
 using GartaRix.TrainingCamp;
 using MQTTnet;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -217,15 +216,13 @@ namespace GartaRix.Tests
             var g = camp.GroupNos[0];
             var console = Console.Out;
             var captured = new StringWriter();
-            using (var mqtt = new MqttClientFactory().CreateMqttClient())
+            using (var mqtt = await Drill.EngineClientAsync())
             {
-                await mqtt.ConnectAsync(new MqttClientOptionsBuilder().WithTcpServer("127.0.0.1", 1883).WithClientId("DrillTests-" + Guid.NewGuid().ToString("N")).Build());
                 Console.SetOut(TextWriter.Synchronized(captured));
                 try
                 {
                     await mqtt.PublishStringAsync("GartaRix/RoundScore/WeEngine", "{\"Type\":4,\"RunningId\":");
-                    var content = new { RoundIndex = 1, RoundScore = 8, TagScores = new[] { new { TagNo = "决策力", SystemScore = 3, TotalScore = 10 } }, KeyWords = "" };
-                    await mqtt.PublishStringAsync("GartaRix/RoundScore/WeEngine", JsonConvert.SerializeObject(new { Type = 4, RunningId = g, Content = JsonConvert.SerializeObject(content) }));
+                    await Drill.RoundScore(mqtt, g, new { TagNo = "决策力", SystemScore = 3, TotalScore = 10 });
                     for (var i = 0; i < 100 && !Drill.Rows<GroupScoreInfo>(_host, q => q.Where(a => a.GroupNo == g)).Any(); i++)
                     {
                         await Task.Delay(100);

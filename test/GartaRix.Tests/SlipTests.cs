@@ -19,8 +19,6 @@ using GartaRix.Configuration.Cache;
 using GartaRix.TrainingCamp;
 using Microsoft.AspNetCore.Http.Connections;
 using Microsoft.AspNetCore.SignalR.Client;
-using MQTTnet;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WeEngine.Packages;
 using Xunit;
@@ -245,21 +243,14 @@ namespace GartaRix.Tests
         {
             var camp = await Drill.CreateAsync(_host, 1, true);
             var g = camp.GroupNos[0];
-            using (var mqtt = new MqttClientFactory().CreateMqttClient())
+            using (var mqtt = await Drill.EngineClientAsync())
             {
-                await mqtt.ConnectAsync(new MqttClientOptionsBuilder().WithTcpServer("127.0.0.1", 1883).WithClientId("SlipTests-" + Guid.NewGuid().ToString("N")).Build());
-                await RoundScore(mqtt, g, new { TagNo = "决策力", SystemScore = 3, CorrectionScore = 5, TotalScore = 10 });
+                await Drill.RoundScore(mqtt, g, new { TagNo = "决策力", SystemScore = 3, CorrectionScore = 5, TotalScore = 10 });
                 await WaitTag(g, t => (decimal)t["systemScore"] == 3);
-                await RoundScore(mqtt, g, new { TagNo = "决策力", SystemScore = 4, CorrectionScore = 0, TotalScore = 10 });
+                await Drill.RoundScore(mqtt, g, new { TagNo = "决策力", SystemScore = 4, CorrectionScore = 0, TotalScore = 10 });
                 var tag = await WaitTag(g, t => (decimal)t["systemScore"] == 7);
                 Assert.Equal(5m + 4m, (decimal)tag["correctionScore"]);
             }
-        }
-
-        private static Task RoundScore(IMqttClient mqtt, string groupNo, object tagScore)
-        {
-            var content = new { RoundIndex = 1, RoundScore = 8, TagScores = new[] { tagScore }, KeyWords = "" };
-            return mqtt.PublishStringAsync("GartaRix/RoundScore/WeEngine", JsonConvert.SerializeObject(new { Type = 4, RunningId = groupNo, Content = JsonConvert.SerializeObject(content) }));
         }
 
         private async Task<JToken> WaitTag(string groupNo, Func<JToken, bool> done)
