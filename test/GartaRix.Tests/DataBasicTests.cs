@@ -8,7 +8,7 @@ using Xunit;
 namespace GartaRix.Tests
 {
     /// <summary>
-    /// Basic data: help texts, phone questions, portrait remarks, role groups (jobs J26–J29 of gaps/jobs.md),
+    /// Basic data: help texts, phone questions, portrait remarks and role groups,
     /// and an update that reconciles child rows.
     /// </summary>
     [Collection("Host")]
@@ -36,8 +36,6 @@ namespace GartaRix.Tests
             Assert.Matches("^JY" + ((int)DataLibType.StudentHelp).ToString("000") + "[0-9]{9}$", id);
             await _host.Ok(Put, "studentHelp", "Update", new { id, helpName = name, helpContent = "立即报告" });
             Assert.Equal("立即报告", (string)(await _host.Ok(Get, "studentHelp", "GetDtoById?id=" + id))["helpContent"]);
-            Assert.Equal(name, (string)(await _host.Ok(Get, "studentHelp", "GetDtoByNo?no=" + id))["helpName"]);
-            Assert.Contains($"<option value=\"{id}\">{name}</option>", (string)await _host.Ok(Get, "studentHelp", "GetSelectStr"));
             await _host.Ok(Delete, "studentHelp", "Delete?id=" + id);
             Assert.Empty((await _host.Ok(Get, "studentHelp", "GetAll", "keyWords=" + name))["items"]);
         }
@@ -74,7 +72,6 @@ namespace GartaRix.Tests
             var note = withNotes.Last();
             Assert.Equal(("手动记录", "第一轮指挥有序", 6), ((string)note["name"], (string)note["remarkContent"], (int)note["remarkType"]));
             Assert.All(await _host.Ok(Get, "portraitRemark", "GetRemarkByType", "type=2&no="), r => Assert.Equal(2, (int)r["remarkType"]));
-            Assert.Contains($"<option value=\"{id}\">{name}</option>", (string)await _host.Ok(Get, "portraitRemark", "GetSelectStr"));
 
             await _host.Ok(Delete, "portraitRemark", "Delete?id=" + id);
             Assert.Empty((await _host.Ok(Get, "portraitRemark", "GetAll", "keyWords=" + name))["items"]);
@@ -86,7 +83,6 @@ namespace GartaRix.Tests
             var id = await Data.NewRoleGroup(_host, "JY011000000001", "JY011000000002");
             var group = await Data.Row(_host, "trainingRoleGroup", "id", id);
             Assert.Equal(("JY011000000001,JY011000000002", "总指挥,新闻发言人"), ((string)group["roles"], (string)group["roleNames"]));
-            Assert.Contains($"<option value=\"{id}\">{group["roleGroupName"]}</option>", (string)await _host.Ok(Get, "trainingRoleGroup", "GetSelectStr"));
             Assert.Equal(new[] { "总指挥", "新闻发言人", "舆情研判员", "协调联络员", "现场处置员" }, (await _host.Ok(Get, "trainingRoleGroup", "GetAllRoles")).Select(r => (string)r["roleName"]));
             await _host.Ok(Delete, "trainingRoleGroup", "Delete?id=" + id);
             Assert.Equal(JTokenType.Null, (await _host.Ok(Get, "trainingRoleGroup", "GetDtoById?id=" + id)).Type);

@@ -24,7 +24,7 @@ using Xunit;
 namespace GartaRix.Tests
 {
     /// <summary>
-    /// The managers of the core layer, resolved from ABP's container (jobs J30–J34, J36, J37 of gaps/jobs.md).
+    /// The managers of the core layer, resolved from ABP's container: attachments, record ids, notifications, raw SQL, export, cached look-ups and states.
     /// </summary>
     [Collection("Host")]
     public class DataManagerTests

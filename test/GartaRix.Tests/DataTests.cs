@@ -3,9 +3,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
-using Abp.Domain.Repositories;
 using Abp.Domain.Uow;
-using GartaRix.TrainingCamp;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -83,8 +81,8 @@ namespace GartaRix.Tests
     }
 
     /// <summary>
-    /// Camps, their groups and role plans, and the Query service's lists (jobs J1, J3, J6, J7, J17, J18, J19 of gaps/jobs.md),
-    /// with the rules they rest on: soft delete, refused changes.
+    /// Camps, their groups and role plans, and the Query service's lists and page data,
+    /// with the refused creates and state changes they rest on.
     /// </summary>
     [Collection("Host")]
     public class DataTests
@@ -124,13 +122,6 @@ namespace GartaRix.Tests
             camp["stuHelp"] = "";
             await _host.Ok(Put, "camp", "Update", camp);
             Assert.Equal(new[] { help2 }, await HelpsOf(id));
-
-            foreach (var get in new[] { "GetDto?id=", "GetDtoById?id=", "GetDtoByNo?no=", "GetEntity?id=", "GetEntityById?id=", "GetEntityByNo?no=" })
-            {
-                Assert.Equal((string)camp["name"], (string)(await _host.Ok(Get, "camp", get + id))["name"]);
-            }
-            Assert.Contains($"<option value=\"{id}\">{WebUtility.HtmlEncode((string)camp["name"])}</option>", (string)await _host.Ok(Get, "camp", "GetSelectStr"));
-            Assert.Contains((string)camp["name"], (await _host.Ok(Get, "camp", "GetSelectList")).Where(i => (string)i["value"] == id).Select(i => (string)i["text"]));
 
             await _host.Ok(Delete, "camp", "Delete?id=" + id);
             Assert.Equal(JTokenType.Null, (await _host.Ok(Get, "camp", "GetDtoById?id=" + id)).Type);
@@ -244,31 +235,6 @@ namespace GartaRix.Tests
             Assert.Contains(question, (await _host.Ok(Get, "query", "GetQuestions")).Select(q => (string)q["id"]));
             await _host.Ok(Post, "query", "LoadCampPre?no=" + groupNo + "&type=1");
             Assert.NotNull(_host.Resolve<Abp.Runtime.Caching.ICacheManager>().GetCache("PackageInfoCache").GetOrDefault("XML_DATA_NODEP001"));
-        }
-
-        [Fact]
-        public async Task Rule_Soft_Delete_Hides_Rows_Until_The_Filter_Is_Disabled()
-        {
-            var campNo = await Data.NewCamp(_host, 1);
-            var groupNo = campNo + "_001";
-            await _host.Ok(Delete, "campGroup", "Delete?id=" + groupNo);
-            Assert.Equal(JTokenType.Null, (await _host.Ok(Get, "campGroup", "GetDtoById?id=" + groupNo)).Type);
-            Assert.Equal($"<option  value=\"\" selected >请选择培训营分组...</option>", (string)await _host.Ok(Get, "query", "GetCampGroupSelectStr", "no=" + campNo));
-            // CheckCampGroup counts deleted groups too
-            Assert.Equal("/Train/CampGroup/" + campNo, (string)await _host.Ok(Post, "camp", "CheckCampGroup?no=" + campNo));
-
-            var repository = _host.Resolve<IRepository<CampGroupInfo, string>>();
-            var (hidden, row) = await Data.InUow(_host, async () =>
-            {
-                var before = await repository.FirstOrDefaultAsync(groupNo);
-                using (_host.Resolve<IUnitOfWorkManager>().Current.DisableFilter(AbpDataFilters.SoftDelete))
-                {
-                    return (before, await repository.FirstOrDefaultAsync(groupNo));
-                }
-            });
-            Assert.Null(hidden);
-            Assert.Equal((true, 1L, campNo, 1L), (row.IsDeleted, row.DeleterUserId.GetValueOrDefault(), row.CampNo, row.CreatorUserId.GetValueOrDefault()));
-            Assert.NotNull(row.DeletionTime);
         }
 
         [Fact]

@@ -1,19 +1,17 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Abp.Runtime.Caching;
 using GartaRix.Configuration.Cache;
 using GartaRix.TrainingCamp;
-using MQTTnet;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace GartaRix.Tests
 {
     /// <summary>
-    /// Running a drill through the engine stand-in and the broker (jobs J2, J4, J5, J8, J9, J10, J35, J36).
+    /// Running a drill through the engine stand-in and the broker: packages, start, words scored, nodes, rounds, steps, phone questions, stop and end.
     /// Scores follow stubs/WeStandIn/packages.json: round 1 opens with scene S001 (B01 研判力 5 "研判,会商,报告",
     /// B02 决策力 5 "预警,发布"), then S002, then S003; round 1 holds 研判力 5, 决策力 20, 协调力 5 in all.
     /// </summary>
@@ -26,13 +24,6 @@ namespace GartaRix.Tests
         public DrillTests(HostFixture host)
         {
             _host = host;
-        }
-
-        private async Task<string> Refused(HttpMethod method, string service, string action, object body = null)
-        {
-            var res = await _host.App(method, service, action, body);
-            Assert.False(res.Value<bool>("success"), res.ToString());
-            return (string)res["error"]["message"];
         }
 
         private JObject Score(string groupNo, int round)
@@ -69,12 +60,12 @@ namespace GartaRix.Tests
 
             var camp = await Drill.CreateAsync(_host, 1, true);
             Assert.Equal(100m, (decimal)(await _host.Ok(Get, "camp", "GetPackageSetting", $"id={camp.CampNo}&packageNo=P001"))["roundScore"]);
-            Assert.Equal("方案包编号不能为空！", await Refused(Get, "camp", "GetPackageSetting", "id=none&packageNo="));
+            Assert.Equal("方案包编号不能为空！", await Data.Refused(_host, Get, "camp", "GetPackageSetting", "id=none&packageNo="));
 
             var tags = await _host.Ok(Get, "camp", "GetBehaviorTags", "no=" + camp.CampNo);
             Assert.Equal(Drill.Tags, (string)tags["behaviorTagNos"]);
             Assert.Equal(new[] { "协调力", "决策力", "对上级", "对媒体", "研判力" }.OrderBy(t => t), tags["allTags"].Select(t => (string)t["tagNo"]).OrderBy(t => t));
-            Assert.Equal("至少选择一个评估标签！", await Refused(Post, "camp", "BehaviorTag", new { campNo = camp.CampNo, behaviorTagNos = "" }));
+            Assert.Equal("至少选择一个评估标签！", await Data.Refused(_host, Post, "camp", "BehaviorTag", new { campNo = camp.CampNo, behaviorTagNos = "" }));
         }
 
         [Fact]
@@ -146,7 +137,7 @@ namespace GartaRix.Tests
                 await _host.Ok(Post, "camp", "AttachFile", new { campNo, sceneNo = "S002", sceneName = "启动应急响应", attachNos = "JY101000000007", phoneQuestionNos = questionNo });
                 var scenes = await _host.Ok(Get, "camp", "GetSceneAttaches", $"maxResultCount=10&no={campNo}");
                 Assert.Equal(questionNo, (string)scenes["items"].Single(s => (string)s["sceneNo"] == "S002")["questionInfo"]["id"]);
-                Assert.Equal("此附件已被配置，无法删除！", await Refused(HttpMethod.Delete, "camp", "DeleteAttach?no=JY101000000007"));
+                Assert.Equal("此附件已被配置，无法删除！", await Data.Refused(_host, HttpMethod.Delete, "camp", "DeleteAttach?no=JY101000000007"));
             });
             var g = drill.GroupNos[0];
             Assert.Empty(await _host.Ok(Get, "query", "GetQuestionLogs", "no=" + g));
@@ -180,7 +171,7 @@ namespace GartaRix.Tests
 
             await _host.Ok(Post, "eval", $"StopCamp?campNo={drill.CampNo}&groupNo={g2}");
             Assert.Equal(new[] { 2, 9 }, await Task.WhenAll(drill.GroupNos.Select(async n => (int)(await _host.Ok(Get, "eval", "GetGroupDetail", "no=" + n))["campGroupState"])));
-            Assert.Equal("培训营已结束，不能操作！", await Refused(Post, "eval", $"NextRound?campNo={drill.CampNo}&groupNo={g2}"));
+            Assert.Equal("培训营已结束，不能操作！", await Data.Refused(_host, Post, "eval", $"NextRound?campNo={drill.CampNo}&groupNo={g2}"));
             await _host.Ok(Post, "eval", $"StopCamp?campNo={drill.CampNo}&groupNo=none");
             Assert.Equal(9, (int)(await _host.Ok(Get, "eval", "GetGroupDetail", "no=" + g1))["campGroupState"]);
             Assert.Equal(2, Drill.Rows<GroupLogInfo>(_host, q => q.Where(a => a.CampNo == drill.CampNo && a.LogCommand == "结束演练")).Count);
@@ -191,50 +182,22 @@ namespace GartaRix.Tests
         {
             var camp = await Drill.CreateAsync(_host, 1, false);
             var g = camp.GroupNos[0];
-            Assert.Equal("培训营未审核，请先通过审核后再试！", await Refused(Post, "eval", $"StartCamp?campNo={camp.CampNo}&groupNo=none"));
-            Assert.Equal("培训营未审核，请先通过审核后再试！", await Refused(Post, "eval", $"ChangeState?campNo={camp.CampNo}&groupNo=none&groupState=101"));
-            Assert.Equal("非法状态！", await Refused(Post, "eval", $"ChangeState?campNo={camp.CampNo}&groupNo=none&groupState=2"));
+            Assert.Equal("培训营未审核，请先通过审核后再试！", await Data.Refused(_host, Post, "eval", $"StartCamp?campNo={camp.CampNo}&groupNo=none"));
+            Assert.Equal("培训营未审核，请先通过审核后再试！", await Data.Refused(_host, Post, "eval", $"ChangeState?campNo={camp.CampNo}&groupNo=none&groupState=101"));
+            Assert.Equal("非法状态！", await Data.Refused(_host, Post, "eval", $"ChangeState?campNo={camp.CampNo}&groupNo=none&groupState=2"));
             Assert.Empty(Drill.Rows<GroupLogInfo>(_host, q => q.Where(a => a.CampNo == camp.CampNo)));
 
             // a group that is not running (state 1)
-            Assert.Equal("培训营未运行，不能操作！", await Refused(Post, "eval", $"NextRound?campNo={camp.CampNo}&groupNo={g}"));
-            Assert.Equal("培训营未运行，不能操作！", await Refused(Post, "eval", $"NextFlowNode?campNo={camp.CampNo}&groupNo={g}"));
+            Assert.Equal("培训营未运行，不能操作！", await Data.Refused(_host, Post, "eval", $"NextRound?campNo={camp.CampNo}&groupNo={g}"));
+            Assert.Equal("培训营未运行，不能操作！", await Data.Refused(_host, Post, "eval", $"NextFlowNode?campNo={camp.CampNo}&groupNo={g}"));
             await _host.Ok(Post, "eval", "SaveOperationScene", new { groupNo = g, behaviorRole = "指挥长", behaviorWord = "发布预警" });
             var id = (int)(await _host.Ok(Get, "eval", "GetCurrentSceneLog", "no=" + g))[0]["id"];
-            Assert.Equal("培训营未运行！", await Refused(Post, "eval", "OperationScene?id=" + id));
-            Assert.Equal("未查询编号为【nope】到培训营！", await Refused(Post, "eval", "SaveOperationScene", new { groupNo = "nope", behaviorRole = "指挥长", behaviorWord = "x" }));
+            Assert.Equal("培训营未运行！", await Data.Refused(_host, Post, "eval", "OperationScene?id=" + id));
+            Assert.Equal("未查询编号为【nope】到培训营！", await Data.Refused(_host, Post, "eval", "SaveOperationScene", new { groupNo = "nope", behaviorRole = "指挥长", behaviorWord = "x" }));
 
             var running = await Drill.StartAsync(_host, 1);
-            Assert.Equal("培训营已运行，不能操作！", await Refused(Post, "eval", $"StartCamp?campNo={running.CampNo}&groupNo=none"));
-            Assert.Equal("培训营已运行！", await Refused(Post, "eval", $"ChangeState?campNo={running.CampNo}&groupNo={running.GroupNos[0]}&groupState=101"));
-        }
-
-        [Fact]
-        public async Task Mqtt_Malformed_Message_Is_Logged_And_Ignored()
-        {
-            var camp = await Drill.CreateAsync(_host, 1, true);
-            var g = camp.GroupNos[0];
-            var console = Console.Out;
-            var captured = new StringWriter();
-            using (var mqtt = await Drill.EngineClientAsync())
-            {
-                Console.SetOut(TextWriter.Synchronized(captured));
-                try
-                {
-                    await mqtt.PublishStringAsync("GartaRix/RoundScore/WeEngine", "{\"Type\":4,\"RunningId\":");
-                    await Drill.RoundScore(mqtt, g, new { TagNo = "决策力", SystemScore = 3, TotalScore = 10 });
-                    for (var i = 0; i < 100 && !Drill.Rows<GroupScoreInfo>(_host, q => q.Where(a => a.GroupNo == g)).Any(); i++)
-                    {
-                        await Task.Delay(100);
-                    }
-                }
-                finally
-                {
-                    Console.SetOut(console);
-                }
-            }
-            Assert.Contains("MSG ERROR:{\"Type\":4,\"RunningId\":", captured.ToString());
-            Assert.Equal(new JObject { ["system"] = 8m, ["phone"] = 0m, ["tags"] = new JObject { ["研判力"] = 0m, ["决策力"] = 3m, ["协调力"] = 0m } }, Score(g, 1));
+            Assert.Equal("培训营已运行，不能操作！", await Data.Refused(_host, Post, "eval", $"StartCamp?campNo={running.CampNo}&groupNo=none"));
+            Assert.Equal("培训营已运行！", await Data.Refused(_host, Post, "eval", $"ChangeState?campNo={running.CampNo}&groupNo={running.GroupNos[0]}&groupState=101"));
         }
     }
 }

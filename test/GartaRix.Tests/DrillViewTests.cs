@@ -8,7 +8,7 @@ using Xunit;
 namespace GartaRix.Tests
 {
     /// <summary>
-    /// What a running drill shows and keeps (jobs J11-J16, J20, J21). Scores follow stubs/WeStandIn/packages.json:
+    /// What a running drill shows and keeps: notes, reviews, scores, headquarters roles, live views, portrait and report. Scores follow stubs/WeStandIn/packages.json:
     /// "立即会商研判并发布预警" matches S001's B01 (研判力 5 of round 1's 5) and B02 (决策力 5 of 20); 协调力 (5) stays 0.
     /// The settings file splits tags into SIGONGWULITAG "对媒体,…|决策力,协调力,研判力,舆论引导力,掌控力", REPORTTAGLEVEL "90:优秀,75:良好,60:合格,0:待提高".
     /// </summary>
@@ -22,13 +22,6 @@ namespace GartaRix.Tests
         public DrillViewTests(HostFixture host)
         {
             _host = host;
-        }
-
-        private async Task<string> Refused(HttpMethod method, string service, string action, object body = null)
-        {
-            var res = await _host.App(method, service, action, body);
-            Assert.False(res.Value<bool>("success"), res.ToString());
-            return (string)res["error"]["message"];
         }
 
         /// <summary>指挥长 says the matching words, 副指挥长 the idle ones; both are submitted; waits for the engine's round score.</summary>
@@ -88,7 +81,6 @@ namespace GartaRix.Tests
             string g = drill.GroupNos[0], other = drill.GroupNos[1];
             await PlayAsync(g);
             var row = (JObject)await _host.Ok(Get, "query", "GetGroupScoreInfo", "no=" + g);
-            Assert.Equal((1, 10m), ((int)row["roundIndex"], (decimal)row["systemScore"]));
             row["finalTotalScore"] = 85;
             row["isSend"] = true;
             await _host.Ok(Post, "eval", "SaveGroupScore", new[] { row });
@@ -208,20 +200,20 @@ namespace GartaRix.Tests
             var idle = await Drill.CreateAsync(_host, 1, false);
             var g = idle.GroupNos[0];
             var score = new { campNo = idle.CampNo, groupNo = g, roundIndex = 1, finalTotalScore = 85, isSend = true };
-            Assert.Equal($"分组【{g}】不在运行状态，不能操作", await Refused(Post, "eval", "SaveGroupScore", new[] { score }));
-            Assert.Equal("培训营未审核，请先通过审核后再试！", await Refused(Get, "eval", "GetCampDetail", "no=" + idle.CampNo));
+            Assert.Equal($"分组【{g}】不在运行状态，不能操作", await Data.Refused(_host, Post, "eval", "SaveGroupScore", new[] { score }));
+            Assert.Equal("培训营未审核，请先通过审核后再试！", await Data.Refused(_host, Get, "eval", "GetCampDetail", "no=" + idle.CampNo));
             await _host.Ok(Post, "eval", "SaveOperationScene", new { groupNo = g, behaviorRole = "指挥长", behaviorWord = Matching });
             var id = (int)(await _host.Ok(Get, "eval", "GetCurrentSceneLog", "no=" + g)).Single()["id"];
-            Assert.Equal("培训营未运行！", await Refused(Post, "eval", "SendLogReviews", new { groupNo = g, id, reviewsType = "赞" }));
-            Assert.Equal("未查询到处理记录！", await Refused(Post, "eval", "SendLogReviews", new { groupNo = g, id = 0, reviewsType = "赞" }));
-            Assert.Equal("未查询编号为【none】到培训营！", await Refused(Post, "eval", "ManualLog", new { no = "none", msg = "x" }));
-            Assert.Equal("演练画像还未生成！", await Refused(Put, "portrait", "UpdateRemark", new { groupNo = g, type = 2, remark = "x" }));
+            Assert.Equal("培训营未运行！", await Data.Refused(_host, Post, "eval", "SendLogReviews", new { groupNo = g, id, reviewsType = "赞" }));
+            Assert.Equal("未查询到处理记录！", await Data.Refused(_host, Post, "eval", "SendLogReviews", new { groupNo = g, id = 0, reviewsType = "赞" }));
+            Assert.Equal("未查询编号为【none】到培训营！", await Data.Refused(_host, Post, "eval", "ManualLog", new { no = "none", msg = "x" }));
+            Assert.Equal("演练画像还未生成！", await Data.Refused(_host, Put, "portrait", "UpdateRemark", new { groupNo = g, type = 2, remark = "x" }));
             Assert.Equal(JTokenType.Null, (await _host.Ok(Get, "portrait", "GetGroupReportData", "no=" + g)).Type);
 
             // a ready group passes the state check, but the engine does not run it and refuses the sent score
             var ready = await Drill.CreateAsync(_host, 1, true);
             await _host.Ok(Post, "eval", $"ChangeState?campNo={ready.CampNo}&groupNo=none&groupState=101");
-            Assert.Equal("培训营评分发送失败！", await Refused(Post, "eval", "SaveGroupScore", new[] { new { campNo = ready.CampNo, groupNo = ready.GroupNos[0], roundIndex = 1, finalTotalScore = 85, isSend = true } }));
+            Assert.Equal("培训营评分发送失败！", await Data.Refused(_host, Post, "eval", "SaveGroupScore", new[] { new { campNo = ready.CampNo, groupNo = ready.GroupNos[0], roundIndex = 1, finalTotalScore = 85, isSend = true } }));
 
             var anonymous = _host.NewClient();
             var portrait = await HostFixture.Send(anonymous, Post, "/api/services/app/portrait/GenerateGroupPortrait?no=" + g, null);

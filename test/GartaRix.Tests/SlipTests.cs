@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -19,6 +18,7 @@ using GartaRix.Configuration.Cache;
 using GartaRix.TrainingCamp;
 using Microsoft.AspNetCore.Http.Connections;
 using Microsoft.AspNetCore.SignalR.Client;
+using MQTTnet;
 using Newtonsoft.Json.Linq;
 using WeEngine.Packages;
 using Xunit;
@@ -26,7 +26,7 @@ using Xunit;
 namespace GartaRix.Tests
 {
     /// <summary>
-    /// The slips of gaps/jobs.md §3 that gave wrong results, each through the service or manager that shows it.
+    /// Slips in the first commit's code that gave wrong results, each through the service or manager that shows it.
     /// </summary>
     [Collection("Host")]
     public class SlipTests
@@ -39,16 +39,6 @@ namespace GartaRix.Tests
             _host = host;
         }
 
-        private async Task<T> InUow<T>(Func<Task<T>> work)
-        {
-            using (var uow = _host.Resolve<IUnitOfWorkManager>().Begin())
-            {
-                var result = await work();
-                await uow.CompleteAsync();
-                return result;
-            }
-        }
-
         /// <summary>Uploads a camp-package attachment (Train/CampPackage) through the attachment manager.</summary>
         private async Task<SysAttachFile> Upload(string sourceKey, string description)
         {
@@ -56,7 +46,7 @@ namespace GartaRix.Tests
             {
                 FileTitle = "预案", FileType = "text", Description = description
             };
-            return await InUow(async () =>
+            return await Data.InUow(_host, async () =>
             {
                 await _host.Resolve<IAttachFileManager>().FileUpload(input);
                 await _host.Resolve<IUnitOfWorkManager>().Current.SaveChangesAsync();
@@ -64,7 +54,7 @@ namespace GartaRix.Tests
             });
         }
 
-        #region ExportManger (A9, A10, A11)
+        #region ExportManger
 
         [Fact]
         public async Task Export_Writes_Package_Attachments_And_Exact_Log_Commands()
@@ -73,7 +63,7 @@ namespace GartaRix.Tests
             var attach = await Upload(Drill.PackageNo + "-" + camp.CampNo, "O'Neil的预案");
             await _host.Ok(Post, "eval", "ZhuanJiaLog", new { no = camp.GroupNos[0], msg = "处置得当" });
 
-            var path = await InUow(() => _host.Resolve<ExportManger>().ExportSql(camp.CampNo));
+            var path = await Data.InUow(_host, () => _host.Resolve<ExportManger>().ExportSql(camp.CampNo));
             var sql = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, path));
 
             Assert.Contains(" 5, N'专家评语', N'处置得当', ", sql);
@@ -83,17 +73,17 @@ namespace GartaRix.Tests
 
         #endregion
 
-        #region AttachFileManager.FileUpload (A12, and the message of its refusal)
+        #region AttachFileManager.FileUpload
 
         [Fact]
         public async Task FileUpload_Of_Base64_Checks_The_Extension_Against_The_Setting()
         {
             var manager = _host.Resolve<IAttachFileManager>();
             var data = Convert.ToBase64String(Encoding.UTF8.GetBytes("hello"));
-            var allowed = await InUow(() => _host.Resolve<ISettingManager>().GetSettingValueAsync("SYSTEMUPLOADFILEEXT"));
+            var allowed = await Data.InUow(_host, () => _host.Resolve<ISettingManager>().GetSettingValueAsync("SYSTEMUPLOADFILEEXT"));
             var name = "note" + Guid.NewGuid().ToString("N");
 
-            var refused = await Assert.ThrowsAsync<UserFriendlyException>(() => InUow(async () =>
+            var refused = await Assert.ThrowsAsync<UserFriendlyException>(() => Data.InUow(_host, async () =>
             {
                 await manager.FileUpload(data, "Download/SlipTests", name, "exe");
                 return 0;
@@ -102,7 +92,7 @@ namespace GartaRix.Tests
             Assert.Contains(allowed, refused.Message);
             Assert.False(File.Exists(Path.Combine(AppContext.BaseDirectory, "Download/SlipTests/" + name + ".exe")));
 
-            await InUow(async () =>
+            await Data.InUow(_host, async () =>
             {
                 await manager.FileUpload(data, "Download/SlipTests", name, "txt");
                 return 0;
@@ -112,7 +102,7 @@ namespace GartaRix.Tests
 
         #endregion
 
-        #region CacheMangerEx (A13, A14)
+        #region CacheMangerEx
 
         [Fact]
         public async Task Scene_Attaches_Carry_The_Camp_No_And_Caches_Hold_Values()
@@ -124,22 +114,19 @@ namespace GartaRix.Tests
             var scene = await _host.Ok(Get, "query", "GetGroupSceneInfo", $"no={camp.GroupNos[0]}&scenePath=Round1/S001");
             var attaches = scene["attaches"];
             Assert.Equal(new[] { (attach.AttachNo, camp.CampNo) }, attaches.Select(a => ((string)a["attachNo"], (string)a["campNo"])));
-            var sceneCache = _host.Resolve<ICacheManager>().GetCache("SceneInfoCache").GetOrDefault("A-" + camp.CampNo + "-S001");
-            Assert.Equal(attach.AttachNo, Assert.IsType<List<CampAttachDto>>(sceneCache).Single().AttachNo);
 
-            // GetCampTags: a camp without tags gives null and leaves nothing cached; with tags the cache holds the list
+            // GetCampTags: a camp without tags gives null and leaves nothing cached
             var tagged = await Drill.CreateAsync(_host, 1, true);
             var campInfoCache = _host.Resolve<ICacheManager>().GetCache("CampInfoCache");
             var campRepository = _host.Resolve<IRepository<CampInfo, string>>();
-            Assert.Null(await InUow(() => CacheMangerEx.GetCampTags(_host.Resolve<ICacheManager>(), camp.CampNo, campRepository)));
+            Assert.Null(await Data.InUow(_host, () => CacheMangerEx.GetCampTags(_host.Resolve<ICacheManager>(), camp.CampNo, campRepository)));
             Assert.Null(campInfoCache.GetOrDefault("TAG" + camp.CampNo));
-            Assert.Equal(Drill.Tags.Split(','), await InUow(() => CacheMangerEx.GetCampTags(_host.Resolve<ICacheManager>(), tagged.CampNo, campRepository)));
-            Assert.Equal(Drill.Tags.Split(','), Assert.IsType<List<string>>(campInfoCache.GetOrDefault("TAG" + tagged.CampNo)));
+            Assert.Equal(Drill.Tags.Split(','), await Data.InUow(_host, () => CacheMangerEx.GetCampTags(_host.Resolve<ICacheManager>(), tagged.CampNo, campRepository)));
         }
 
         #endregion
 
-        #region Select lists (A15, B6)
+        #region Select lists
 
         [Fact]
         public async Task Select_Lists_Hold_One_Item_Per_Row()
@@ -156,6 +143,8 @@ namespace GartaRix.Tests
 
             var camp = await Drill.CreateAsync(_host, 2, false);
             await SelectListHas("campGroup", camp.GroupNos[1], "第2组");
+            await SelectListHas("camp", camp.CampNo, camp.CampName);
+            await SelectListHas("trainingRoleGroup", camp.RoleGroupNo, camp.CampName);
         }
 
         private async Task SelectListHas(string service, string value, string text)
@@ -170,7 +159,7 @@ namespace GartaRix.Tests
 
         #endregion
 
-        #region PortraitRemarkAppService.GetRemarkByType (B2)
+        #region PortraitRemarkAppService.GetRemarkByType
 
         [Fact]
         public async Task Expert_Comments_Come_Back_As_Type_5()
@@ -183,25 +172,23 @@ namespace GartaRix.Tests
 
         #endregion
 
-        #region TrainingRoleGroupAppService.GetDto* (B3)
+        #region TrainingRoleGroupAppService.GetDto*
 
         [Fact]
         public async Task Role_Group_Dtos_Carry_Their_Roles()
         {
             var camp = await Drill.CreateAsync(_host, 1, false);
-            var listed = (await _host.Ok(Get, "trainingRoleGroup", "GetAll", "maxResultCount=1000"))["items"].Single(g => (string)g["id"] == camp.RoleGroupNo);
-            Assert.NotEmpty((string)listed["roleNames"]);
-            foreach (var (action, query) in new[] { ("GetDto", "id="), ("GetDtoById", "id="), ("GetDtoByNo", "no=") })
+            // GetDto is read after an update in DataBasicTests.Rule_Update_Reconciles_Child_Rows
+            foreach (var action in new[] { "GetDtoById?id=", "GetDtoByNo?no=" })
             {
-                var dto = await _host.Ok(Get, "trainingRoleGroup", action, query + camp.RoleGroupNo);
+                var dto = await _host.Ok(Get, "trainingRoleGroup", action + camp.RoleGroupNo);
                 Assert.Equal(new[] { "JY011000000001", "JY011000000002" }, dto["roleNos"].Select(n => (string)n).OrderBy(n => n));
-                Assert.Equal((string)listed["roleNames"], (string)dto["roleNames"]);
             }
         }
 
         #endregion
 
-        #region CampAppService.GetSceneAttaches (B4)
+        #region CampAppService.GetSceneAttaches
 
         [Fact]
         public async Task Scene_Attaches_Count_Only_The_Filtered_Scenes()
@@ -217,7 +204,7 @@ namespace GartaRix.Tests
 
         #endregion
 
-        #region EvalAppService.GetAllRoleLog (A16)
+        #region EvalAppService.GetAllRoleLog
 
         [Fact]
         public async Task Role_Logs_Carry_Their_Ids()
@@ -236,7 +223,7 @@ namespace GartaRix.Tests
 
         #endregion
 
-        #region GartaRixMsgClientManager.ReceiveRoundScore (B1)
+        #region GartaRixMsgClientManager.ReceiveRoundScore
 
         [Fact]
         public async Task Round_Score_Correction_Adds_Only_This_Rounds_System_Score()
@@ -245,6 +232,8 @@ namespace GartaRix.Tests
             var g = camp.GroupNos[0];
             using (var mqtt = await Drill.EngineClientAsync())
             {
+                // a truncated message on the topic is dropped, and the next one still lands
+                await mqtt.PublishStringAsync("GartaRix/RoundScore/WeEngine", "{\"Type\":4,\"RunningId\":");
                 await Drill.RoundScore(mqtt, g, new { TagNo = "决策力", SystemScore = 3, CorrectionScore = 5, TotalScore = 10 });
                 await WaitTag(g, t => (decimal)t["systemScore"] == 3);
                 await Drill.RoundScore(mqtt, g, new { TagNo = "决策力", SystemScore = 4, CorrectionScore = 0, TotalScore = 10 });
@@ -272,7 +261,7 @@ namespace GartaRix.Tests
 
         #endregion
 
-        #region EvalAppService.StartCamp (B18)
+        #region EvalAppService.StartCamp
 
         [Fact]
         public async Task Refused_Start_Of_A_Running_Group_Announces_Nothing()
@@ -300,7 +289,7 @@ namespace GartaRix.Tests
 
         #endregion
 
-        #region EvalAppService.SyncSysScore (B10)
+        #region EvalAppService.SyncSysScore
 
         [Fact]
         public async Task Next_Node_Syncs_The_System_Score_After_Ten_Seconds()

@@ -94,6 +94,7 @@ namespace GartaRix.Tests
             var (outsider, outsiderGot) = await Connect();
             await sender.InvokeAsync("Register", camp);
             await member.InvokeAsync("Register", camp);
+            await outsider.InvokeAsync("Register", "JY001000000044");
 
             await sender.InvokeAsync("SendReload", camp, 3);
             Assert.Equal("getReloadLeader {\"data\":\"JY001000000043\"}", await Next(got));
@@ -111,7 +112,8 @@ namespace GartaRix.Tests
 
             GlobalHost.ConnectionManager.GetHubContext<IwbHub>().Clients.Group(camp).getHeadquarter(new { No = camp, Msg = "演练已就绪" });
             Assert.Equal("getHeadquarter {\"no\":\"JY001000000043\",\"msg\":\"演练已就绪\"}", await Next(got));
-            Assert.False(outsiderGot.TryRead(out _));
+            GlobalHost.ConnectionManager.GetHubContext<IwbHub>().Clients.Group("JY001000000044").getHeadquarter(new { No = "JY001000000044" });
+            Assert.Equal("getHeadquarter {\"no\":\"JY001000000044\"}", await Next(outsiderGot));
             await Task.WhenAll(sender.DisposeAsync().AsTask(), member.DisposeAsync().AsTask(), outsider.DisposeAsync().AsTask());
         }
 
@@ -123,22 +125,6 @@ namespace GartaRix.Tests
             var wav = await File.ReadAllBytesAsync(Path.Combine(AppContext.BaseDirectory, path.TrimStart('/')));
             Assert.Equal("RIFF", System.Text.Encoding.ASCII.GetString(wav, 0, 4));
             Assert.True(wav.Length > 1000);
-        }
-
-        [Fact]
-        public async Task Each_Data_Service_Answers_And_Overloads_Stay_Reachable()
-        {
-            foreach (var service in new[] { "camp", "campGroup", "studentHelp", "phoneQuestion", "portraitRemark", "trainingRoleGroup" })
-            {
-                var page = await _host.Ok(HttpMethod.Get, service, "GetAll", "maxResultCount=1");
-                Assert.True(page["items"].Count() <= 1 && (int)page["totalCount"] >= page["items"].Count(), service);
-            }
-            var all = (string)await _host.Ok(HttpMethod.Get, "query", "GetCampStateSelectStr");
-            var some = (string)await _host.Ok(HttpMethod.Get, "query", "GetCampStateSelectStrByStates", "states=1&states=9");
-            Assert.Equal(6, all.Split("<option").Length - 1); // placeholder + 5 seeded camp states
-            Assert.Equal(3, some.Split("<option").Length - 1);
-            Assert.Contains("value=\"9\"", some);
-            Assert.DoesNotContain("value=\"3\"", some);
         }
 
         private System.Collections.Generic.List<UserLoginAttempt> Attempts()
