@@ -30,7 +30,7 @@ namespace WeMessageService
                 var m = e.ApplicationMessage;
                 try
                 {
-                    _handler?.Invoke(this, new MqttMsgPublishEventArgs(m.Topic, m.Payload.ToArray(), m.Dup, (byte)m.QualityOfServiceLevel, m.Retain));
+                    _handler?.Invoke(this, new MqttMsgPublishEventArgs(m.Topic, m.Payload.ToArray()));
                 }
                 catch (Exception ex)
                 {

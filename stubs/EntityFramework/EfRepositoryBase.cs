@@ -65,11 +65,6 @@ namespace Abp.EntityFramework.Repositories
             return query;
         }
 
-        public override Task<IQueryable<TEntity>> GetAllIncludingAsync(params Expression<Func<TEntity, object>>[] propertySelectors)
-        {
-            return Task.FromResult(GetAllIncluding(propertySelectors));
-        }
-
         public override Task<List<TEntity>> GetAllListAsync()
         {
             return GetAll().ToListAsync();
@@ -111,16 +106,6 @@ namespace Abp.EntityFramework.Repositories
             if (entity.IsTransient())
             {
                 Context.SaveChanges();
-            }
-            return entity.Id;
-        }
-
-        public override async Task<TPrimaryKey> InsertAndGetIdAsync(TEntity entity)
-        {
-            entity = Insert(entity);
-            if (entity.IsTransient())
-            {
-                await Context.SaveChangesAsync();
             }
             return entity.Id;
         }

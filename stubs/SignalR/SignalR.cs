@@ -15,9 +15,9 @@ namespace Microsoft.AspNet.SignalR
     /// </summary>
     public abstract class Hub : CoreSignalR.Hub
     {
-        public new HubCallerConnectionContext Clients
+        public new HubConnectionContext Clients
         {
-            get { return new HubCallerConnectionContext(base.Clients); }
+            get { return new HubConnectionContext(base.Clients); }
         }
 
         public new GroupManager Groups
@@ -104,11 +104,6 @@ namespace Microsoft.AspNet.SignalR.Hubs
             _clients = clients;
         }
 
-        public dynamic All
-        {
-            get { return new ClientProxy(_clients.All); }
-        }
-
         public dynamic Group(string groupName)
         {
             return new ClientProxy(_clients.Group(groupName));
@@ -117,21 +112,6 @@ namespace Microsoft.AspNet.SignalR.Hubs
         public dynamic Groups(IList<string> groupNames)
         {
             return new ClientProxy(_clients.Groups(groupNames.ToList()));
-        }
-    }
-
-    public class HubCallerConnectionContext : HubConnectionContext
-    {
-        private readonly CoreSignalR.IHubCallerClients _callerClients;
-
-        public HubCallerConnectionContext(CoreSignalR.IHubCallerClients clients) : base(clients)
-        {
-            _callerClients = clients;
-        }
-
-        public dynamic Caller
-        {
-            get { return new ClientProxy(_callerClients.Caller); }
         }
     }
 

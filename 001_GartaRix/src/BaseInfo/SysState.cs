@@ -1,8 +1,6 @@
 using Abp.Authorization.Users;
 using Abp.Domain.Entities.Auditing;
 using System.ComponentModel.DataAnnotations;
-using IwbZero.BaseInfo;
-using IwbZero.Extensions;
 using IwbZero.BaseSysInfo;
 using GartaRix.Authorization.Users;
 

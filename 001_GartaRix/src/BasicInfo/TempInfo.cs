@@ -2,7 +2,6 @@ using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using Abp.Authorization.Users;
 using Abp.Domain.Entities.Auditing;
-using IwbZero.Extensions;
 using GartaRix.Authorization.Users;
 
 namespace GartaRix.BasicInfo

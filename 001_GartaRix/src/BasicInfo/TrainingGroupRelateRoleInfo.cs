@@ -1,5 +1,4 @@
 using Abp.Domain.Entities.Auditing;
-using IwbZero.Extensions;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using GartaRix.Authorization.Users;

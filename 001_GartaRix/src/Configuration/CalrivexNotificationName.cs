@@ -39,7 +39,7 @@ namespace GartaRix.Configuration
         {
             // Builds one dropdown entry per name in NameList, in list order. The text is looked up
             // under "Notification_" plus the name, so each name needs a matching key in the
-            // "CalrivexZero" source.
+            // "IwbZero" source.
             var list = new List<SelectListItem>();
             foreach (var item in NameList)
             {
@@ -54,7 +54,7 @@ namespace GartaRix.Configuration
 
 
         /// <summary>
-        /// Resolves text from the "CalrivexZero" localization source when called, so the culture
+        /// Resolves text from the "IwbZero" localization source when called, so the culture
         /// current at that moment applies.
         /// </summary>
         private static string L(string name)

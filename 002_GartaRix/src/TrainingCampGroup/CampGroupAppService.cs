@@ -14,7 +14,6 @@ using Abp.Linq.Extensions;
 using Abp.Runtime.Caching;
 using IwbZero.AppServiceBase;
 using IwbZero.Auditing;
-using IwbZero.DynamicEntityProperties;
 using IwbZero.ToolCommon.StringModel;
 using GartaRix.Authorization;
 using GartaRix.TrainingCamp;

@@ -505,15 +505,17 @@ namespace GartaRix.TrainingEval
                 if (gs != null)
                 {
                     await Task.Delay(10000);
-                    using var uow = UnitOfWorkManager.Begin();
-                    var runningInfo = await CacheMangerEx.GetGroupRunningInfo(CacheManager, group.Id, GroupRepository);
+                    using (var uow = UnitOfWorkManager.Begin())
+                    {
+                        var runningInfo = await CacheMangerEx.GetGroupRunningInfo(CacheManager, group.Id, GroupRepository);
 
-                    gs.SystemScore = runningInfo.FullScore != 0
-                        ? runningInfo.RoundScore * runningInfo.SystemScore / runningInfo.FullScore
-                        : 0;
+                        gs.SystemScore = runningInfo.FullScore != 0
+                            ? runningInfo.RoundScore * runningInfo.SystemScore / runningInfo.FullScore
+                            : 0;
 
-                    await GsRepository.UpdateAsync(gs);
-                    await uow.CompleteAsync();
+                        await GsRepository.UpdateAsync(gs);
+                        await uow.CompleteAsync();
+                    }
                 }
             });
         }

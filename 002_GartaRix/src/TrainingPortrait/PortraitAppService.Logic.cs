@@ -1,4 +1,3 @@
-using IwbZero.ToolCommon.EnumModel;
 using IwbZero.ToolCommon.LogHelpers;
 using IwbZero.ToolCommon.StringModel;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using Abp.Authorization;
 using Abp.Domain.Repositories;
 using Abp.Runtime.Caching;
 using IwbZero.Auditing;
-using IwbZero.ToolCommon.EnumModel;
 using IwbZero.ToolCommon.StringModel;
 using System;
 using System.Collections.Generic;

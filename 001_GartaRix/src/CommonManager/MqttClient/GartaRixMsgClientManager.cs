@@ -11,7 +11,6 @@ using uPLibrary.Networking.M2Mqtt.Messages;
 using GartaRix.Configuration.Cache;
 using GartaRix.Hubs;
 using GartaRix.TrainingCamp;
-using WeEngine.Enum;
 using WeEngine.Message;
 using WeMessageService;
 using System;
@@ -598,8 +597,8 @@ namespace GartaRix.CommonManager.MqttClient
             if (_scenePushes.ContainsKey(no))
             {
                 pusher = _scenePushes[no];
-                // While the pusher reports NeedHandel, every call attaches another handler, so one
-                // push may reach the pages more than once.
+                // A handler is attached only while the pusher has none (NeedHandel), so each push
+                // reaches the pages once.
                 if (pusher.NeedHandel)
                 {
                     pusher.SendMsg += (msg) =>
