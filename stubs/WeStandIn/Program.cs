@@ -11,7 +11,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using System.Xml.Linq;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
@@ -19,7 +18,10 @@ using MQTTnet;
 using MQTTnet.Protocol;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using WeEngine.CommonDto;
+using WeEngine.CommonDto.WeInfo;
 using WeEngine.Message;
+using WeEngine.Packages;
 
 namespace WeStandIn
 {
@@ -257,7 +259,7 @@ namespace WeStandIn
             {
                 scene.IsStart = true;
                 scene.BehaviorTagPer = Behaviors(run, scene.Id).GroupBy(b => (string)b["TagNo"])
-                    .Select(g => new TagScore { TagNo = g.Key, TotalScore = g.Sum(b => (decimal)b["Score"]) }).ToList();
+                    .Select(g => new TagScoreInfo { TagNo = g.Key, TotalScore = g.Sum(b => (decimal)b["Score"]) }).ToList();
             }
             send(run, MessageType.RunningInfo, run);
             step.Node.SceneNodes.ForEach(s => SendScene(run, s, send));
@@ -312,7 +314,7 @@ namespace WeStandIn
                     }
                     words.AddRange(found);
                     matched.Add(b);
-                    run.RunBehaviorInfos.Add(new BehaviorNode { Id = (string)b["Id"], Name = (string)b["Description"], Path = (string)b["Path"], IsMatch = true });
+                    run.RunBehaviorInfos.Add(new BehaviorDataNode { Id = (string)b["Id"], Name = (string)b["Description"], Path = (string)b["Path"], IsMatch = true });
                     scene.BehaviorTagPer.First(t => t.TagNo == (string)b["TagNo"]).SystemScore += (decimal)b["Score"];
                     run.SystemScore += (decimal)b["Score"];
                 }
@@ -324,7 +326,7 @@ namespace WeStandIn
             var round = run.Children.First(r => r.RoundIndex == run.CurrentRoundIndex);
             var totals = RoundScenes(round).SelectMany(s => Behaviors(run, s.Id)).GroupBy(b => (string)b["TagNo"]).ToDictionary(g => g.Key, g => g.Sum(b => (decimal)b["Score"]));
             var tagScores = matched.GroupBy(b => (string)b["TagNo"])
-                .Select(g => new TagScore { TagNo = g.Key, SystemScore = g.Sum(b => (decimal)b["Score"]), TotalScore = totals[g.Key] }).ToList();
+                .Select(g => new TagScoreInfo { TagNo = g.Key, SystemScore = g.Sum(b => (decimal)b["Score"]), TotalScore = totals[g.Key] }).ToList();
             send(run, MessageType.RunningInfo, run);
             send(run, MessageType.RoundScore, new { RoundIndex = run.CurrentRoundIndex, RoundScore = run.SystemScore, TagScores = tagScores, KeyWords = acceptor[0] + "|" + string.Join(",", words) });
             send(run, MessageType.MatchSuccess, new { GroupNo = run.Id, RoleName = role, Behaviors = matched.Select(b => (string)b["Description"]) });
@@ -343,56 +345,19 @@ namespace WeStandIn
         }
 
         /// <summary>
-        /// The run tree from the package XML, as WeEngine's ToDataNode() reads it (all nodes not started)
+        /// The run tree from the package XML: WeEngine's ToDataNode() (all nodes not started) in the stand-in's run classes
         /// </summary>
         private static Run Build(JObject package, string groupNo)
         {
-            var root = XDocument.Parse(Xml(package)).Root;
-            var run = new Run { Id = groupNo, PackageNo = (string)package["Info"]["Id"] };
-            foreach (var r in root.Elements("round"))
-            {
-                run.Children.Add(new RoundNode
-                {
-                    Id = A(r, "no"),
-                    Name = A(r, "name"),
-                    RoundIndex = int.TryParse(A(r, "index"), out var index) ? index : run.Children.Count + 1,
-                    Children = r.Elements("block").Select(b => new BlockNode
-                    {
-                        Id = A(b, "no"),
-                        Name = A(b, "name"),
-                        Children = b.Elements("flow").Select(f => new FlowNode { Id = A(f, "no"), Name = A(f, "name"), Children = f.Elements("node").Select(Step).ToList() }).ToList()
-                    }).ToList()
-                });
-            }
+            var run = JObject.FromObject(new WePackageXmlDto { Xml = Xml(package) }.ToDataNode()).ToObject<Run>();
+            run.Id = groupNo;
+            run.PackageNo = (string)package["Info"]["Id"];
             return run;
-        }
-
-        private static StepNode Step(XElement e)
-        {
-            return new StepNode
-            {
-                Id = A(e, "no"),
-                Name = A(e, "name"),
-                SceneNodes = e.Elements("scene").Select(s => new SceneNode
-                {
-                    Id = A(s, "no"),
-                    Name = A(s, "name"),
-                    Path = A(s, "path"),
-                    Variables = new Hashtable(s.Elements("variable").ToDictionary(v => A(v, "name"), v => (object)A(v, "value")))
-                }).ToList(),
-                Children = e.Elements("node").Select(Step).ToList()
-            };
-        }
-
-        private static string A(XElement e, string name)
-        {
-            return (string)e.Attribute(name);
         }
     }
 
     // The run tree: property names of WeEngine.Packages (PackageDataNode, RoundDataNode, BlockDataNode, FlowDataNode,
-    // FlowNodeDataNode, SceneDataNode, BehaviorDataNode) and WeEngine.CommonDto.TagScoreInfo. The Run* lists are
-    // worked out from the tree.
+    // FlowNodeDataNode, SceneDataNode), with the engine's state; the Run* lists are worked out from the tree.
     public class Node
     {
         public string Id { get; set; }
@@ -407,7 +372,7 @@ namespace WeStandIn
         public List<RoundNode> Children { get; set; } = new List<RoundNode>();
         public List<RoundNode> RunRoundInfos => Children.Where(r => r.IsStart).ToList();
         public List<SceneNode> RunSceneInfos => Children.SelectMany(r => r.RunSceneInfos).ToList();
-        public List<BehaviorNode> RunBehaviorInfos { get; set; } = new List<BehaviorNode>();
+        public List<BehaviorDataNode> RunBehaviorInfos { get; set; } = new List<BehaviorDataNode>();
         public decimal FullScore { get; set; }
         public decimal RoundScore { get; set; }
         public decimal SystemScore { get; set; }
@@ -467,22 +432,6 @@ namespace WeStandIn
         public string Path { get; set; }
         public bool IsEnd { get; set; }
         public Hashtable Variables { get; set; } = new Hashtable();
-        public List<TagScore> BehaviorTagPer { get; set; } = new List<TagScore>();
-    }
-
-    public class BehaviorNode
-    {
-        public string Id { get; set; }
-        public string Name { get; set; }
-        public string Path { get; set; }
-        public bool IsMatch { get; set; }
-    }
-
-    public class TagScore
-    {
-        public string TagNo { get; set; }
-        public decimal SystemScore { get; set; }
-        public decimal CorrectionScore { get; set; }
-        public decimal TotalScore { get; set; }
+        public List<TagScoreInfo> BehaviorTagPer { get; set; } = new List<TagScoreInfo>();
     }
 }
