@@ -4,10 +4,14 @@ using System.IO;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.Json;
+using System.Threading.Channels;
 using System.Threading.Tasks;
 using Abp.Dependency;
 using GartaRix.Web;
+using Microsoft.AspNetCore.Http.Connections;
 using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.AspNetCore.SignalR.Client;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -85,6 +89,23 @@ namespace GartaRix.Tests
             var response = await client.SendAsync(request);
             var text = await response.Content.ReadAsStringAsync();
             return text.StartsWith("{") ? JObject.Parse(text) : new JObject { ["success"] = false, ["status"] = (int)response.StatusCode, ["text"] = text };
+        }
+
+        /// <summary>A started client of the hub at /signalr; each named client method (one argument) writes "name argument" to the channel.</summary>
+        public async Task<(HubConnection Connection, Channel<string> Got)> Hub(params string[] names)
+        {
+            var connection = new HubConnectionBuilder().WithUrl(new Uri(Factory.Server.BaseAddress, "/signalr"), o =>
+            {
+                o.HttpMessageHandlerFactory = _ => Factory.Server.CreateHandler();
+                o.Transports = HttpTransportType.LongPolling;
+            }).Build();
+            var got = Channel.CreateUnbounded<string>();
+            foreach (var name in names)
+            {
+                connection.On(name, new[] { typeof(JsonElement) }, (args, _) => got.Writer.WriteAsync(name + " " + args[0]).AsTask(), null);
+            }
+            await connection.StartAsync();
+            return (connection, got);
         }
 
         private static bool PortOpen(int port)

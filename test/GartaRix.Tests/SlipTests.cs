@@ -3,8 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
-using System.Text.Json;
-using System.Threading.Channels;
 using System.Threading.Tasks;
 using Abp.Configuration;
 using Abp.Domain.Repositories;
@@ -16,7 +14,6 @@ using GartaRix.CommonManager.AttachFiles;
 using GartaRix.CommonManager.Export;
 using GartaRix.Configuration.Cache;
 using GartaRix.TrainingCamp;
-using Microsoft.AspNetCore.Http.Connections;
 using Microsoft.AspNetCore.SignalR.Client;
 using MQTTnet;
 using Newtonsoft.Json.Linq;
@@ -267,17 +264,7 @@ namespace GartaRix.Tests
         public async Task Refused_Start_Of_A_Running_Group_Announces_Nothing()
         {
             var drill = await Drill.StartAsync(_host, 1);
-            var connection = new HubConnectionBuilder().WithUrl(new Uri(_host.Factory.Server.BaseAddress, "/signalr"), o =>
-            {
-                o.HttpMessageHandlerFactory = _ => _host.Factory.Server.CreateHandler();
-                o.Transports = HttpTransportType.LongPolling;
-            }).Build();
-            var got = Channel.CreateUnbounded<string>();
-            foreach (var name in new[] { "getSysLog", "getEffectCmd" })
-            {
-                connection.On(name, new[] { typeof(JsonElement) }, (args, _) => got.Writer.WriteAsync(name + " " + args[0]).AsTask(), null);
-            }
-            await connection.StartAsync();
+            var (connection, got) = await _host.Hub("getSysLog", "getEffectCmd");
             await connection.InvokeAsync("Register", drill.CampNo);
 
             var res = await _host.App(Post, "eval", $"StartCamp?campNo={drill.CampNo}&groupNo={drill.GroupNos[0]}");

@@ -14,7 +14,6 @@ using Abp.Notifications;
 using GartaRix.Hubs;
 using IwbZero.Authorization.Base.Users;
 using Microsoft.AspNet.SignalR;
-using Microsoft.AspNetCore.Http.Connections;
 using Microsoft.AspNetCore.SignalR.Client;
 using Xunit;
 
@@ -139,18 +138,8 @@ namespace GartaRix.Tests
 
         private async Task<(HubConnection, ChannelReader<string>)> Connect()
         {
-            var connection = new HubConnectionBuilder().WithUrl(new Uri(_host.Factory.Server.BaseAddress, "/signalr"), o =>
-            {
-                o.HttpMessageHandlerFactory = _ => _host.Factory.Server.CreateHandler();
-                o.Transports = HttpTransportType.LongPolling;
-            }).Build();
-            var got = Channel.CreateUnbounded<string>();
-            foreach (var name in new[] { "getReloadLeader", "getRefreshCurrentTime", "getRefreshDownTime", "getEffectCmd", "getOperationLog", "getHeadquarter" })
-            {
-                connection.On(name, new[] { typeof(JsonElement) }, (args, _) => got.Writer.WriteAsync(name + " " + args[0]).AsTask(), null);
-            }
+            var (connection, got) = await _host.Hub("getReloadLeader", "getRefreshCurrentTime", "getRefreshDownTime", "getEffectCmd", "getOperationLog", "getHeadquarter");
             connection.On("getShowTotalRoundScore", new[] { typeof(JsonElement), typeof(bool) }, (args, _) => got.Writer.WriteAsync("getShowTotalRoundScore " + args[0] + " " + args[1]).AsTask(), null);
-            await connection.StartAsync();
             return (connection, got.Reader);
         }
 
