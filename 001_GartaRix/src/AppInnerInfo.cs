@@ -24,7 +24,7 @@ namespace GartaRix
         /// <summary>
         /// 学生辅助
         /// </summary>
-        StudentHelp = 12,
+        StudentHelp = 14,
 
         /// <summary>
         /// 电话测试问题

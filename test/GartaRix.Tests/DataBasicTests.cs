@@ -33,7 +33,7 @@ namespace GartaRix.Tests
         {
             var name = Data.Unique("提示1");
             var id = await Data.Create(_host, "studentHelp", "helpName", new JObject { ["helpName"] = name, ["helpContent"] = "先向上级报告" });
-            Assert.Matches("^JY" + ((int)DataLibType.StudentHelp).ToString("000") + "[0-9]{9}$", id);
+            Assert.Matches("^JY014[0-9]{9}$", id);
             await _host.Ok(Put, "studentHelp", "Update", new { id, helpName = name, helpContent = "立即报告" });
             Assert.Equal("立即报告", (string)(await _host.Ok(Get, "studentHelp", "GetDtoById?id=" + id))["helpContent"]);
             await _host.Ok(Delete, "studentHelp", "Delete?id=" + id);

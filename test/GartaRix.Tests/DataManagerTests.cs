@@ -83,6 +83,10 @@ namespace GartaRix.Tests
                 }
             }
             Assert.Equal((Counter(attach) + 1).ToString(), lastId);
+
+            // ids asked for at the same moment on many threads stay distinct
+            var many = await Task.WhenAll(Enumerable.Range(0, 100000).Select(_ => Task.Run(() => RecordIdManager.GetNextRecordId(AppGuidType.DataLib))));
+            Assert.Equal(many.Length, many.Distinct().Count());
         }
 
         [Fact]

@@ -37,7 +37,7 @@ namespace GartaRix.Configuration
             FieldInfo[] InvConnSetFieldInfoArray = InvConnSettings.GetFields();
             foreach (var item in InvConnSetFieldInfoArray)
             {
-                SettingDefinition SettingDef = new SettingDefinition(item.GetRawConstantValue().ToString(), null, scopes: SettingScopes.All, isVisibleToClients: true);
+                SettingDefinition SettingDef = new SettingDefinition(item.GetRawConstantValue().ToString(), null, scopes: SettingScopes.All, isVisibleToClients: item.Name != nameof(IwbSettingNames.UserDefaultPassword));
                 if (!settings.Any(s => s.Name == SettingDef.Name))
                 {
                     settings.Add(SettingDef);

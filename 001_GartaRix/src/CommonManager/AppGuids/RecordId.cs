@@ -29,10 +29,14 @@ namespace GartaRix.CommonManager.AppGuids
         /// </summary>
         public int GetNextId()
         {
-            int lnRetVal = LastId;
-            LastId = LastId + Step;
-            LastDate = DateTime.Now;
-            return lnRetVal;
+            lock (_lock)
+            {
+                int lnRetVal = LastId;
+                LastId = LastId + Step;
+                LastDate = DateTime.Now;
+                return lnRetVal;
+            }
         }
+        private readonly object _lock = new object();
     }
 }

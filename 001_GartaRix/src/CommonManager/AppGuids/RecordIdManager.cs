@@ -156,6 +156,9 @@ namespace GartaRix.CommonManager.AppGuids
             {
                 return;
             }
+            // Cleared before the snapshot, so an id handed out while it is built marks the file
+            // changed again.
+            HasChanged = false;
             var strGuids = "";
             foreach (var recordId in RecordIddDictionary)
             {
@@ -174,13 +177,11 @@ namespace GartaRix.CommonManager.AppGuids
             }
             catch (Exception e)
             {
-                // A failed save is only logged. The flag is still cleared below, so the next write
-                // waits for a new id.
+                // A failed save is logged and the flag set again, so the next tick retries it.
                 LogHelper.LogDebug(typeof(RecordIdManager),"保存失败！");
                 LogHelper.LogError(typeof(RecordIdManager),e);
-                
+                HasChanged = true;
             }
-            HasChanged = false;
         }
 
         #endregion

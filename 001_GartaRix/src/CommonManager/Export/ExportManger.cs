@@ -167,13 +167,13 @@ namespace GartaRix.CommonManager.Export
             var groups = await GroupRepository.GetAllListAsync(a => a.CampNo == No);
             foreach (var group in groups)
             {
-                SB.AppendLine(string.Format("INSERT [dbo].[Train_CampGroups] ([Id], [Name], [CampNo], [CampGroupState], [StartDate], [EngDate], [TrainingMinute], [IsDeleted], [DeleterUserId], [DeletionTime], [LastModificationTime], [LastModifierUserId], [CreationTime], [CreatorUserId], [RunningInfo], [RoundIndex]) VALUES (N'{0}', N'{1}', N'{2}', {3}, CAST(N'{4}' AS DateTime),  CAST(N'{5}' AS DateTime), CAST({6} AS Decimal(18, 2)), {7}, {8},{9}, {10},{11}, {12},{13}, N'{14}', {15})",
+                SB.AppendLine(string.Format("INSERT [dbo].[Train_CampGroups] ([Id], [Name], [CampNo], [CampGroupState], [StartDate], [EngDate], [TrainingMinute], [IsDeleted], [DeleterUserId], [DeletionTime], [LastModificationTime], [LastModifierUserId], [CreationTime], [CreatorUserId], [RunningInfo], [RoundIndex]) VALUES (N'{0}', N'{1}', N'{2}', {3}, {4},  {5}, CAST({6} AS Decimal(18, 2)), {7}, {8},{9}, {10},{11}, {12},{13}, N'{14}', {15})",
                     EscapeSql(group.Id),
                     EscapeSql(group.Name),
                     EscapeSql(group.CampNo),
                     group.CampGroupState,
-                    group.StartDate,
-                    group.EngDate,
+                    group.StartDate == null ? "NULL" : $"CAST(N'{group.StartDate:yyyy-MM-dd HH:mm:ss}' AS DateTime)",
+                    group.EngDate == null ? "NULL" : $"CAST(N'{group.EngDate:yyyy-MM-dd HH:mm:ss}' AS DateTime)",
                     group.TrainingMinute,
                     group.IsDeleted ? "1" : "0",
                     group.DeleterUserId == null ? "NULL" : group.DeleterUserId.ToString(),

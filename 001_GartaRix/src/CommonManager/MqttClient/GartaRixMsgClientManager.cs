@@ -14,6 +14,7 @@ using GartaRix.TrainingCamp;
 using WeEngine.Message;
 using WeMessageService;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -70,7 +71,7 @@ namespace GartaRix.CommonManager.MqttClient
         /// Static and shared by all instances, keyed by group number. It lives until the process
         /// ends, and entries are only replaced, never removed.
         /// </summary>
-        private static readonly Dictionary<string, ScenePusher> _scenePushes = new Dictionary<string, ScenePusher>();
+        private static readonly ConcurrentDictionary<string, ScenePusher> _scenePushes = new ConcurrentDictionary<string, ScenePusher>();
         /// <summary>
         /// One connection for the whole process. RefreshClient replaces it, and every instance then
         /// uses the new client.
