@@ -187,11 +187,12 @@ namespace GartaRix.Tests
             var header = await _host.Ok(Get, "portrait", "GetGroupReportBase", "no=" + g);
             Assert.Equal((drill.CampName, "城市内涝应急处置", "第1组", "记录员"), ((string)header["campName"], (string)header["packageName"], (string)header["name"], (string)header["roleNames"]));
 
-            // a remark reaches the cached report once the portrait caches are cleaned
+            // a remark reaches the report already read and cached
             await _host.Ok(Put, "portrait", "UpdateRemark", new { groupNo = g, type = 5, remark = "指挥有序" });
-            await _host.Ok(Post, "portrait", "CleanPortrait?no=" + drill.CampNo);
             report = await _host.Ok(Get, "portrait", "GetGroupReportData", "no=" + g);
             Assert.Equal("指挥有序", (string)report["reportEvalStrings"].Single(e => (int)e["type"] == 5)["content"]);
+            await _host.Ok(Post, "portrait", "CleanPortrait?no=" + drill.CampNo);
+            Assert.Null(_host.Resolve<Abp.Runtime.Caching.ICacheManager>().GetCache("CampPortraitInfoCache").GetOrDefault("GR-" + g));
         }
 
         [Fact]

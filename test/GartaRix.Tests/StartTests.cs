@@ -41,7 +41,8 @@ namespace GartaRix.Tests
             Assert.True(refused.Value<bool>("unAuthorizedRequest"));
             var anonymousSession = await HostFixture.Send(client, HttpMethod.Get, "/api/services/app/session/GetCurrentLoginInformations", null);
             Assert.Null(anonymousSession["result"]["user"].ToObject<object>());
-            Assert.True((await HostFixture.Send(client, HttpMethod.Get, "/api/services/app/query/GetCampGroupStateSelectStr", null)).Value<bool>("success")); // [AbpAllowAnonymous]
+            Assert.True((await HostFixture.Send(client, HttpMethod.Get, "/api/services/app/query/GetCampGroupStateSelectStr", null)).Value<bool>("success")); // no [AbpAuthorize]
+            Assert.True((await HostFixture.Send(client, HttpMethod.Post, "/api/services/app/query/QueryUsers", new { maxResultCount = 10 })).Value<bool>("unAuthorizedRequest"));
 
             var wrong = await HostFixture.Login(client, "admin", "nope");
             Assert.Equal("用户名或密码错误！", (string)wrong["error"]["message"]);

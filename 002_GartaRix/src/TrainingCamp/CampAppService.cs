@@ -520,13 +520,15 @@ namespace GartaRix.TrainingCamp
         public async Task BehaviorTag(CampTagDto input)
         {
             // At least one tag is required. The tag cache for this camp is cleared after the
-            // update so that readers pick up the new selection.
+            // update, and again once the unit of work commits, so that a read in between does not
+            // keep the old tags.
             if (input.BehaviorTagNos.IsEmpty())
                 CheckErrors("至少选择一个评估标签！");
             var entity = await CheckEntity(input.CampNo);
             entity.EvalBehaviorTags = input.BehaviorTagNos;
             await Repository.UpdateAsync(entity);
             await CacheManager.GetCache("CampInfoCache").RemoveAsync("TAG" + input.CampNo);
+            CurrentUnitOfWork.Completed += (sender, args) => CacheManager.GetCache("CampInfoCache").Remove("TAG" + input.CampNo);
         }
         #endregion
 

@@ -74,9 +74,12 @@ namespace GartaRix.TrainingCampGroup
         [AbpAuthorize("Pages.TrainMg.GroupMg.Create")]
         public override async Task Create(CampGroupCreateDto input)
         {
-            // FirstOrDefault gives null for an unknown CampNo, and the state check then throws a
-            // null reference.
+            // An unknown CampNo is refused before the state check.
             var campInfo =await CampRepository.FirstOrDefaultAsync(a => a.Id == input.CampNo);
+            if (campInfo == null)
+            {
+                CheckErrors("未查询编号为【" + input.CampNo + "】到培训营！");
+            }
             // Groups change only while the camp is in state 1 or 2.
             if (campInfo.CampState != 1 && campInfo.CampState != 2)
             {
@@ -94,6 +97,10 @@ namespace GartaRix.TrainingCampGroup
         public override async Task Update(CampGroupUpdateDto input)
         {
             var campInfo = await CampRepository.FirstOrDefaultAsync(a => a.Id == input.CampNo);
+            if (campInfo == null)
+            {
+                CheckErrors("未查询编号为【" + input.CampNo + "】到培训营！");
+            }
             if (campInfo.CampState != 1 && campInfo.CampState != 2)
             {
                 CheckErrors("培训营已运行(或结束)，不能再操作！");

@@ -204,6 +204,7 @@ namespace GartaRix.TrainingEval
                     group.EngDate = group.EngDate ?? DateTime.Now;
                     group.CampGroupState = 9;
                     await GroupRepository.UpdateAsync(group);
+                    await UnitOfWorkManager.Current.SaveChangesAsync();
                     this.ReloadPage(group.CampNo);
                 }
             }
@@ -333,7 +334,10 @@ namespace GartaRix.TrainingEval
 
             foreach (var group in groups)
             {
-                ReStartGroup(group);
+                if (!ReStartGroup(group))
+                {
+                    this.CheckErrors("培训营重启失败！");
+                }
                 System.Threading.Thread.Sleep(3000);
             }
         }
@@ -428,6 +432,7 @@ namespace GartaRix.TrainingEval
                 {
                     HasReStart = true;
                     this.Post(url, dataStr, group, send);
+                    HasReStart = false;
                     return;
                 }
                 HasReStart = false;
@@ -697,7 +702,7 @@ namespace GartaRix.TrainingEval
 
             foreach (var answer in answers)
             {
-                var keywords = answer.Keywords.Split(',');
+                var keywords = answer.Keywords.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                 foreach (var keyword in keywords)
                 {
                     if (input.HandleContent.Contains(keyword))

@@ -30,7 +30,8 @@ namespace GartaRix.TrainingPortrait
                     foreach (var runSceneInfo in item.RunSceneInfos)
                     {
                         var sceneInfo = await GetGroupSceneInfoWithBehavior(groupNo, runSceneInfo.Id);
-                        roundInfo.SceneInfos.Add(sceneInfo);
+                        if (sceneInfo != null)
+                            roundInfo.SceneInfos.Add(sceneInfo);
                     }
                 var behaviorTags = new List<ReportBehaviorTagDto>();
                 var gs = scoreInfos.FirstOrDefault(a => a.RoundIndex == item.RoundIndex);

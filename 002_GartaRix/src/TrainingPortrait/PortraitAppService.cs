@@ -119,6 +119,7 @@ namespace GartaRix.TrainingPortrait
                 }
             }
             await CacheManager.GetCache("CampPortraitInfoCache").SetAsync("GP-" + input.GroupNo, reportDto);
+            await CacheManager.GetCache("CampPortraitInfoCache").RemoveAsync("GR-" + input.GroupNo);
         }
 
         /// <summary>
@@ -144,6 +145,10 @@ namespace GartaRix.TrainingPortrait
         public async Task<GroupPortraitDto> GenerateGroupPortrait(string no)
         {
             var group = await GroupRepository.GetAllIncluding(a => a.CampInfo).FirstOrDefaultAsync(a => a.Id == no);
+            if (group == null)
+            {
+                CheckErrors("未查询编号为【" + no + "】到分组！");
+            }
             return await GenerateGroupPortrait(group);
         }
 
@@ -228,7 +233,7 @@ namespace GartaRix.TrainingPortrait
                     #endregion
 
                     var runningNode = group.RunningInfo?.Str2Obj<PackageDataNode>();
-                    var runningInfo = GetFullRunningInfo(runningNode);
+                    var runningInfo = runningNode == null ? null : GetFullRunningInfo(runningNode);
 
                     #region 情景流数据
                     entity.TrainingInfos = TrainingInfoFrom(runningInfo, group.Id).Obj2StringCamelCase();
@@ -254,7 +259,7 @@ namespace GartaRix.TrainingPortrait
                 catch (System.Exception e)
                 {
                     System.Console.WriteLine(e);
-                    return null;
+                    throw;
                 }
             });
         }
@@ -318,7 +323,8 @@ namespace GartaRix.TrainingPortrait
                         foreach (var runSceneInfo in item.RunSceneInfos)
                         {
                             var sceneInfo = await QueryApp.GetGroupSceneInfo(groupNo, runSceneInfo.Path);
-                            roundScene.SceneInfos.Add(sceneInfo);
+                            if (sceneInfo != null)
+                                roundScene.SceneInfos.Add(sceneInfo);
                         }
 
                     rounds.Add(roundScene);

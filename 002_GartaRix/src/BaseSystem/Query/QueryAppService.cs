@@ -31,7 +31,6 @@ using WeEngine.Packages;
 
 namespace GartaRix.BaseSystem.Query
 {
-	[AbpAllowAnonymous]
 	[DisableAuditing]
 	public class QueryAppService : IwbAppServiceBase,IQueryAppService
 	{
@@ -323,6 +322,7 @@ namespace GartaRix.BaseSystem.Query
 		/// 获取可用用户下拉列表
 		/// </summary>
 		/// <returns></returns>
+		[AbpAuthorize]
 		[DisableAuditing]
 		public async Task<List<SelectListItem>> GetUserSelectList()
 		{
@@ -350,6 +350,7 @@ namespace GartaRix.BaseSystem.Query
 		/// 获取可用用户下拉列表字符
 		/// </summary>
 		/// <returns></returns>
+		[AbpAuthorize]
 		[DisableAuditing]
 		public async Task<string> GetUserSelectStr()
 		{
@@ -366,6 +367,7 @@ namespace GartaRix.BaseSystem.Query
 		/// 分页查询可用用户列表
 		/// </summary>
 		/// <returns></returns>
+		[AbpAuthorize]
 		[DisableAuditing]
 		public async Task<PagedResultDto<UserDto>> QueryUsers(IwbPagedRequestDto input)
 		{
