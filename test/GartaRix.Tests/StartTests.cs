@@ -121,7 +121,7 @@ namespace GartaRix.Tests
         public async Task Voice_Writes_Wav_Through_EspeakNg()
         {
             var path = (string)await _host.Ok(HttpMethod.Post, "query", "Voice?txt=" + Uri.EscapeDataString("开始演练"));
-            Assert.Matches(@"^/Download/Voice/\d{17}\.wav$", path);
+            Assert.Matches(@"^/Download/Voice/\d{17}-[0-9a-f]{32}\.wav$", path);
             var wav = await File.ReadAllBytesAsync(Path.Combine(AppContext.BaseDirectory, path.TrimStart('/')));
             Assert.Equal("RIFF", System.Text.Encoding.ASCII.GetString(wav, 0, 4));
             Assert.True(wav.Length > 1000);

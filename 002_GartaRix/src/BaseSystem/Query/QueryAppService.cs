@@ -1038,7 +1038,7 @@ namespace GartaRix.BaseSystem.Query
 		/// <returns></returns>
 		public async Task<string> Voice(string txt, int? rate = null, int? vol = null)
 		{
-			string fileName = $"{DateTime.Now:yyyyMMddHHmmssfff}.wav";
+			string fileName = $"{DateTime.Now:yyyyMMddHHmmssfff}-{Guid.NewGuid():N}.wav";
 			string path = "/" + await SettingManager.GetSettingValueAsync("SYSTEMDOWNLOADPATH")
 				+ "/Voice";
 			string fullPath = AppDomain.CurrentDomain.BaseDirectory + "/" + path;
