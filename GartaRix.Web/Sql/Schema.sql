@@ -84,7 +84,7 @@ CREATE TABLE Sys_States (
     IsDeleted integer NOT NULL DEFAULT 0, DeleterUserId integer, DeletionTime datetime
 );
 
--- ===== GartaRix core entities (001_GartaRix/src) =====
+-- ===== GartaRix core entities (GartaRix.Core) =====
 CREATE TABLE Bs_PhoneQuestions (
     Id text NOT NULL PRIMARY KEY,
     Name text, Content text, Type integer NOT NULL, Tag text,
