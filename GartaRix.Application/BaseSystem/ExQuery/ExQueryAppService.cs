@@ -7,7 +7,7 @@ using Abp.Auditing;
 using Abp.Domain.Repositories;
 using IwbZero.Authorization.Base.Users;
 using IwbZero.ToolCommon.StringModel;
-using GartaRix.CampPoints.VbOptions.Dto.Enum;
+using GartaRix.Configuration;
 using GartaRix.TrainingCamp;
 using WeEngine.Statistic;
 
@@ -60,7 +60,7 @@ namespace GartaRix.BaseSystem.ExQuery
 
             var campInfo = new StatisticCampDto
             {
-                CampCount = await _campRepository.CountAsync(a => a.CampState != WbCampState.InDesign),//训练营数量
+                CampCount = await _campRepository.CountAsync(a => a.CampState != CampStateDefinition.New),//训练营数量
                 PlayCount = await _campGroupRepository.CountAsync(a => a.CampGroupState != CampGroupState.InDesign), //已有项目数（不是草稿）
                 TodayPlayCount = await _campGroupRepository.CountAsync(a => a.CampGroupState != CampGroupState.InDesign && a.CreationTime >= today), //已有项目数（不是草稿）
             };
@@ -72,7 +72,7 @@ namespace GartaRix.BaseSystem.ExQuery
             // Groups with no camp are skipped. The display name is "camp name - group name".
             var playingCamp = await _campGroupRepository.GetAllIncluding(a => a.CampInfo).Where(a =>
             a.CampInfo != null
-            && (a.CampInfo.CampState == WbCampState.Preaching || a.CampInfo.CampState == WbCampState.InProgress)
+            && (a.CampInfo.CampState == CampStateDefinition.Audit || a.CampInfo.CampState == CampStateDefinition.Run)
             && a.CampGroupState != CampGroupState.Closing
             && a.CampGroupState != CampGroupState.InPause)
                 .Select(a => new PlayingCampDto { No = a.Id, Name = a.CampInfo.Name + " - " + a.Name })
