@@ -29,7 +29,7 @@ namespace GartaRix.Tests
         }
 
         [Fact]
-        public async Task J26_Student_Help_Crud()
+        public async Task Student_Help_Crud()
         {
             var name = Data.Unique("提示1");
             var id = await Data.Create(_host, "studentHelp", "helpName", new JObject { ["helpName"] = name, ["helpContent"] = "先向上级报告" });
@@ -41,7 +41,7 @@ namespace GartaRix.Tests
         }
 
         [Fact]
-        public async Task J27_Phone_Question_With_Answers()
+        public async Task Phone_Question_With_Answers()
         {
             var name = Data.Unique("Q1");
             var id = await Data.Create(_host, "phoneQuestion", "name", new JObject
@@ -58,7 +58,7 @@ namespace GartaRix.Tests
         }
 
         [Fact]
-        public async Task J28_Portrait_Remarks_By_Type()
+        public async Task Portrait_Remarks_By_Type()
         {
             var campNo = await Data.NewCamp(_host, 1);
             var groupNo = campNo + "_001";
@@ -78,7 +78,7 @@ namespace GartaRix.Tests
         }
 
         [Fact]
-        public async Task J29_Training_Role_Groups_And_Roles()
+        public async Task Training_Role_Groups_And_Roles()
         {
             var id = await Data.NewRoleGroup(_host, "JY011000000001", "JY011000000002");
             var group = await Data.Row(_host, "trainingRoleGroup", "id", id);

@@ -42,7 +42,7 @@ namespace GartaRix.Tests
         }
 
         [Fact]
-        public async Task J30_Attachment_Upload()
+        public async Task Attachment_Upload()
         {
             var key = Data.Unique("P001_S01_");
             var upload = new AttachFileCreateDto("Train", "CampPackage", key, "aGVsbG8=", "brief", "txt", "txt,pdf") { FileTitle = "简报" };
@@ -59,7 +59,7 @@ namespace GartaRix.Tests
         }
 
         [Fact]
-        public async Task J31_Record_Ids_Count_On_And_The_Timer_Writes_Them_Back()
+        public async Task Record_Ids_Count_On_And_The_Timer_Writes_Them_Back()
         {
             var ids = _host.Resolve<IAppGuidManager>();
             var camp = ids.GetNextRecordId(DataLibType.Camp);
@@ -90,7 +90,7 @@ namespace GartaRix.Tests
         }
 
         [Fact]
-        public async Task J32_Notifications_Reach_The_User()
+        public async Task Notifications_Reach_The_User()
         {
             var admin = new UserIdentifier(1, 1);
             var message = Data.Unique("hi");
@@ -109,7 +109,7 @@ namespace GartaRix.Tests
         }
 
         [Fact]
-        public async Task J33_Raw_Sql()
+        public async Task Raw_Sql()
         {
             var campNo = await Data.NewCamp(_host);
             var sql = _host.Resolve<ISqlManager>();
@@ -119,7 +119,7 @@ namespace GartaRix.Tests
         }
 
         [Fact]
-        public async Task J34_Export_A_Camp_As_Sql()
+        public async Task Export_A_Camp_As_Sql()
         {
             var campNo = await Data.NewCamp(_host, 2);
             var path = await _host.Resolve<ExportManger>().ExportSql(campNo);
@@ -135,7 +135,7 @@ namespace GartaRix.Tests
         }
 
         [Fact]
-        public async Task J36_Cached_Look_Ups_Read_The_Database()
+        public async Task Cached_Look_Ups_Read_The_Database()
         {
             var campNo = await Data.NewCamp(_host, 1);
             var cache = _host.Resolve<ICacheManager>();
@@ -150,7 +150,7 @@ namespace GartaRix.Tests
         }
 
         [Fact]
-        public async Task J37_States()
+        public async Task States()
         {
             var states = _host.Resolve<IStatesManager>();
             Assert.Equal("已审核", await states.GetDisplayValueAsync("Camp", "State", "2"));

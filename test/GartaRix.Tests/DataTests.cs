@@ -101,7 +101,7 @@ namespace GartaRix.Tests
         }
 
         [Fact]
-        public async Task J01_Camp_Crud_And_Select_Lists()
+        public async Task Camp_Crud_And_Select_Lists()
         {
             var help1 = await Data.NewHelp(_host, "先向上级报告");
             var help2 = await Data.NewHelp(_host, "再组织转移");
@@ -128,7 +128,7 @@ namespace GartaRix.Tests
         }
 
         [Fact]
-        public async Task J03_Group_Splits_A_Camp()
+        public async Task Group_Splits_A_Camp()
         {
             var campNo = await Data.NewCamp(_host);
             Assert.Equal("", (string)await _host.Ok(Post, "camp", "CheckCampGroup?no=" + campNo));
@@ -140,7 +140,7 @@ namespace GartaRix.Tests
         }
 
         [Fact]
-        public async Task J06_Role_Plans_Of_A_Camp()
+        public async Task Role_Plans_Of_A_Camp()
         {
             var campNo = await Data.NewCamp(_host);
             var rg1 = await Data.NewRoleGroup(_host, "JY011000000001");
@@ -156,7 +156,7 @@ namespace GartaRix.Tests
         }
 
         [Fact]
-        public async Task J07_Camp_Groups_Crud()
+        public async Task Camp_Groups_Crud()
         {
             var campNo = await Data.NewCamp(_host);
             await _host.Ok(Post, "campGroup", "Create", new { name = "甲组", campNo });
@@ -171,7 +171,7 @@ namespace GartaRix.Tests
         }
 
         [Fact]
-        public async Task J17_State_Lists()
+        public async Task State_Lists()
         {
             string Options(params string[] codes) => string.Concat(codes.Select(c => c.Split(':')).Select(c => $"<option value=\"{c[0]}\">{c[1]}</option>"));
             const string campHead = "<option  value=\"\" selected >请选择培训营状态.</option>";
@@ -187,7 +187,7 @@ namespace GartaRix.Tests
         }
 
         [Fact]
-        public async Task J18_Pick_Lists()
+        public async Task Pick_Lists()
         {
             var help = await Data.NewHelp(_host, "先报<告>");
             var campNo = await Data.NewCamp(_host, 2, help);
@@ -209,7 +209,7 @@ namespace GartaRix.Tests
         }
 
         [Fact]
-        public async Task J19_Design_Data_For_The_Pages()
+        public async Task Design_Data_For_The_Pages()
         {
             var help = await Data.NewHelp(_host, "先向上级报告");
             var campNo = await Data.NewCamp(_host, 1, help);
