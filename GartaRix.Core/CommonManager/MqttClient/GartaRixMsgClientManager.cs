@@ -245,7 +245,7 @@ namespace GartaRix.CommonManager.MqttClient
             if (group != null)
             {
                 DateTime time = DateTime.Now;
-                group.CampGroupState = (int)CampGroupState.Starting;
+                group.CampGroupState = CampGroupState.Starting;
                 group.StartDate = time;
                 GroupRepository.Update(group);
                 // Saved before the camp check so the group's new state is stored even if the camp
