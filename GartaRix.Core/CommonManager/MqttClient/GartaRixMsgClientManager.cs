@@ -338,8 +338,7 @@ namespace GartaRix.CommonManager.MqttClient
             // Sends a POST with an empty body and the group number in the query. A reply that
             // cannot be parsed gives null, and the update is then skipped.
             var res = HttpHelper.RequestPost($"{_engineUrl.Ew("/")}api/services/Engine/Run/QueryPackageDataNode?id={no}", "");
-            var result = res.Str2Obj<PackageDataNode>();
-            return result;
+            return res.Str2Obj<PackageDataNode>();
         }
 
         /// <summary>
