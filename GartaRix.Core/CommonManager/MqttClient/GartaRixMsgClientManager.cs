@@ -626,19 +626,19 @@ namespace GartaRix.CommonManager.MqttClient
             switch (msg.type)
             {
                 // Only types 1 to 5 reach the pages; any other type is silently dropped.
-                case 1:
+                case (int)RunningMessageType.Scene:
                     CalrivexHubContext.Clients.Group(code).getNewScene(msg);
                     break;
-                case 2:
+                case (int)RunningMessageType.Guide:
                     CalrivexHubContext.Clients.Group(code).getGuide(msg.content);
                     break;
-                case 3:
+                case (int)RunningMessageType.Environment:
                     CalrivexHubContext.Clients.Group(code).getEnvironment(msg.content);
                     break;
-                case 4:
+                case (int)RunningMessageType.Common:
                     CalrivexHubContext.Clients.Group(code).getCommonMsg(msg.content);
                     break;
-                case 5:
+                case (int)RunningMessageType.PhoneQuestion:
                     CalrivexHubContext.Clients.Group(code).getPhoneQuestion(msg.content);
                     break;
             }
