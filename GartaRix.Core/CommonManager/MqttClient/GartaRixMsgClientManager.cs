@@ -8,6 +8,7 @@ using IwbZero.ToolCommon.StringModel;
 using Microsoft.AspNet.SignalR;
 using Microsoft.AspNet.SignalR.Hubs;
 using uPLibrary.Networking.M2Mqtt.Messages;
+using GartaRix.Configuration;
 using GartaRix.Configuration.Cache;
 using GartaRix.Hubs;
 using GartaRix.TrainingCamp;
@@ -488,7 +489,7 @@ namespace GartaRix.CommonManager.MqttClient
                             CampNo = group.CampNo,
                             GroupNo = groupNo,
                             RoundIndex = group.RoundIndex == 0 ? 1 : group.RoundIndex,
-                            LogCommand = "电话提问",
+                            LogCommand = LogCommandDefinition.PhoneQuestion,
                             LogType = (int)GroupLogType.Answer,
                             LogMessage = "",
                             ExtendInfo1 = map.PhoneQuestionNo,
