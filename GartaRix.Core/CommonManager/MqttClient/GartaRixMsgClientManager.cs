@@ -128,9 +128,9 @@ namespace GartaRix.CommonManager.MqttClient
                 // a message type adds a subscription with no other change.
                 foreach (FieldInfo field in typeof(MessageType).GetFields(BindingFlags.Static | BindingFlags.Public))
                 {
-                    var obj = field.Name;
-                    Client.SubscribeTopic(obj + "/+", true);
-                    CalrivexHubContext.Clients.Group(ClientId).getMqttMsg(new { topic = ClientId + "/" + obj + "/+", msg = "订阅主题" });
+                    var typeName = field.Name;
+                    Client.SubscribeTopic(typeName + "/+", true);
+                    CalrivexHubContext.Clients.Group(ClientId).getMqttMsg(new { topic = ClientId + "/" + typeName + "/+", msg = "订阅主题" });
                 }
             }
         }
