@@ -31,7 +31,7 @@ namespace GartaRix.CommonManager.AppGuids
         /// <summary>
         /// ID生成字典
         /// </summary>
-        private static ConcurrentDictionary<AppGuidType, RecordId> RecordIddDictionary { get; set; }
+        private static ConcurrentDictionary<AppGuidType, RecordId> RecordIdDictionary { get; set; }
         #endregion
 
         #region 静态初始化 及定时器
@@ -66,7 +66,7 @@ namespace GartaRix.CommonManager.AppGuids
             // The flag is set even when the lookup below fails.
             HasChanged = true;
             // LoadDictionary must have run first; until then the dictionary is null.
-            if (RecordIddDictionary.TryGetValue(type,out RecordId recordId))
+            if (RecordIdDictionary.TryGetValue(type,out RecordId recordId))
             {
                 return recordId.GetNextId();
             }
@@ -84,7 +84,7 @@ namespace GartaRix.CommonManager.AppGuids
             }
             // The dictionary is replaced before parsing, so a parse failure leaves it partly
             // filled.
-            RecordIddDictionary = new ConcurrentDictionary<AppGuidType, RecordId>();
+            RecordIdDictionary = new ConcurrentDictionary<AppGuidType, RecordId>();
             try
             {
                 XmlDocument xmlDoc = new XmlDocument();
@@ -103,9 +103,9 @@ namespace GartaRix.CommonManager.AppGuids
                             LastDate = StringHelper.StrToDt(guidNode.Attributes?["last-date"] != null ? guidNode.Attributes["last-date"].Value : "")
                         };
                         // When a type appears more than once, the first entry wins.
-                        if (!RecordIddDictionary.ContainsKey(recordId.IdType))
+                        if (!RecordIdDictionary.ContainsKey(recordId.IdType))
                         {
-                            RecordIddDictionary.TryAdd(recordId.IdType, recordId);
+                            RecordIdDictionary.TryAdd(recordId.IdType, recordId);
                         }
                     }
                 }
@@ -152,7 +152,7 @@ namespace GartaRix.CommonManager.AppGuids
                 //无变化时不保存
                 return;
             }
-            if (RecordIddDictionary == null)
+            if (RecordIdDictionary == null)
             {
                 return;
             }
@@ -160,7 +160,7 @@ namespace GartaRix.CommonManager.AppGuids
             // changed again.
             HasChanged = false;
             var strGuids = "";
-            foreach (var recordId in RecordIddDictionary)
+            foreach (var recordId in RecordIdDictionary)
             {
                 var gid = recordId.Value;
                 // The whole file is rewritten from memory each time, so only types held in the
