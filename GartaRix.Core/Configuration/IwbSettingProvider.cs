@@ -33,9 +33,9 @@ namespace GartaRix.Configuration
                             ,new SettingDefinition(IwbSettingNames.LoginPagePath, "/Content/Image/Upload/", scopes: SettingScopes.All, isVisibleToClients: true)
                             ,new SettingDefinition(IwbSettingNames.HomePagePath, "/Content/Image/Upload/", scopes: SettingScopes.All, isVisibleToClients: true)
                         };
-            System.Type InvConnSettings = typeof(IwbSettingNames);
-            FieldInfo[] InvConnSetFieldInfoArray = InvConnSettings.GetFields();
-            foreach (var item in InvConnSetFieldInfoArray)
+            System.Type settingNamesType = typeof(IwbSettingNames);
+            FieldInfo[] settingNameFields = settingNamesType.GetFields();
+            foreach (var item in settingNameFields)
             {
                 SettingDefinition SettingDef = new SettingDefinition(item.GetRawConstantValue().ToString(), null, scopes: SettingScopes.All, isVisibleToClients: item.Name != nameof(IwbSettingNames.UserDefaultPassword));
                 if (!settings.Any(s => s.Name == SettingDef.Name))
