@@ -147,14 +147,14 @@ namespace GartaRix.CommonManager.States
 
 
         /// <summary>
-        /// 返回显示值(CalrivexConsts.CachingStateDisplayValueGroup + "_" + inputEntity.TableName + "_" + inputEntity.ColumnName)
+        /// 返回显示值(StateCache 中 input.TableName + "_" + input.ColumnName)
         /// </summary>
         /// <param name="input"></param>
         /// <returns></returns>
         Task<string> GetDisplayValueAsync(QueryStateDisplayValue input);
 
         /// <summary>
-        /// 返回显示值(CalrivexConsts.CachingStateDisplayValueGroup + "_" + tableName + "_" + columnName)
+        /// 返回显示值(StateCache 中 tableName + "_" + columnName)
         /// </summary>
         /// <param name="tableName"></param>
         /// <param name="columnName"></param>
