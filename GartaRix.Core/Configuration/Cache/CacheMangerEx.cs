@@ -131,9 +131,7 @@ namespace GartaRix.Configuration.Cache
                 {
                     var jsondata = HttpHelper.RequestPost(StringHelper.Ew(urlPrev, "/")
                             + "api/services/WePlatform/WePackage/GetPackageDetail?no=" + no, "");
-                    var dto = JsonObjectHelper.Str2Obj<WePackageDetailDto>(jsondata);
-
-                    return dto;
+                    return JsonObjectHelper.Str2Obj<WePackageDetailDto>(jsondata);
                 });
         }
 
@@ -158,8 +156,7 @@ namespace GartaRix.Configuration.Cache
                 }
                 // Reuses the "PD" entry for the camp's package no, so camps on the same package
                 // share one fetch.
-                var dto = CacheManager.GetPackageDetail(ci.PackageNo, urlPrev);
-                return dto;
+                return CacheManager.GetPackageDetail(ci.PackageNo, urlPrev);
             });
         }
 
@@ -178,8 +175,7 @@ namespace GartaRix.Configuration.Cache
                 {
                     var jsondata = HttpHelper.RequestPost(StringHelper.Ew(urlPrev, "/")
                         + "api/services/WePlatform/WePackage/GetPackageInfo?no=" + no, "");
-                    var dto = JsonObjectHelper.Str2Obj<WePackageDto>(jsondata);
-                    return dto;
+                    return JsonObjectHelper.Str2Obj<WePackageDto>(jsondata);
                 });
         }
 
@@ -194,8 +190,7 @@ namespace GartaRix.Configuration.Cache
             // Not cached: every call posts to the platform service.
             var jsondata = HttpHelper.RequestPost(StringHelper.Ew(urlPrev, "/")
                 + "api/services/WePlatform/WePackage/GetPackageInfos", "");
-            var list = JsonObjectHelper.Str2Obj<List<WePackageDto>>(jsondata);
-            return list;
+            return JsonObjectHelper.Str2Obj<List<WePackageDto>>(jsondata);
         }
 
         /// <summary>
@@ -214,8 +209,7 @@ namespace GartaRix.Configuration.Cache
                 {
                     var jsondata = HttpHelper.RequestPost(StringHelper.Ew(urlPrev, "/")
                         + "api/services/WePlatform/WePackage/GetPackageXml?no=" + no, "");
-                    var dto = JsonObjectHelper.Str2Obj<WePackageXmlDto>(jsondata);
-                    return dto;
+                    return JsonObjectHelper.Str2Obj<WePackageXmlDto>(jsondata);
                 });
 
 
@@ -276,8 +270,7 @@ namespace GartaRix.Configuration.Cache
                 {
                     var jsondata = HttpHelper.RequestPost(StringHelper.Ew(urlPrev, "/")
                         + "api/services/WePlatform/MessageServer/GetClient?appid=" + appid, "");
-                    var dto = JsonObjectHelper.Str2Obj<WeEngine.CommonDto.MsgClientDto>(jsondata);
-                    return dto;
+                    return JsonObjectHelper.Str2Obj<WeEngine.CommonDto.MsgClientDto>(jsondata);
                 });
         }
 
