@@ -3,7 +3,6 @@ using System.ComponentModel.DataAnnotations.Schema;
 using Abp.Domain.Entities;
 using Abp.Domain.Entities.Auditing;
 using GartaRix.Authorization.Users;
-using static GartaRix.TrainingCamp.GroupLogInfo;
 
 namespace GartaRix.TrainingCamp
 {
