@@ -229,8 +229,7 @@ namespace GartaRix.Configuration.Cache
             return CacheManager.GetCache("PackageInfoCache").Get("XML_NODE" + no,
                 () =>
                 {
-                    var list = CacheManager.GetPackageXmlInfos(no, urlPrev);
-                    return list.ToPackage();
+                    return CacheManager.GetPackageXmlInfos(no, urlPrev).ToPackage();
                 });
         }
 
@@ -248,8 +247,7 @@ namespace GartaRix.Configuration.Cache
             return CacheManager.GetCache("PackageInfoCache").Get("XML_DATA_NODE" + no,
                 () =>
                 {
-                    var list = CacheManager.GetPackageXmlInfos(no, urlPrev);
-                    return list.ToDataNode();
+                    return CacheManager.GetPackageXmlInfos(no, urlPrev).ToDataNode();
                 });
         }
 
