@@ -105,7 +105,7 @@ namespace GartaRix.TrainingEval
             if (groupNo == "none")
             {
                 camp = await CampRepository.FirstOrDefaultAsync(a => a.Id == campNo);
-                if (camp != null && camp.CampState == 3)
+                if (camp != null && camp.CampState == CampStateDefinition.Run)
                 {
                     CheckErrors("培训营已运行，不能操作！");
                 }
@@ -113,7 +113,7 @@ namespace GartaRix.TrainingEval
                      .ToListAsync();
                 foreach (var item in groups)
                 {
-                    if (item.CampGroupState >= 2 && item.CampGroupState < 101)
+                    if (item.CampGroupState >= CampGroupStateDefinition.Run && item.CampGroupState < CampGroupStateDefinition.Ready)
                     {
                         continue;
                     }
@@ -127,7 +127,7 @@ namespace GartaRix.TrainingEval
             else
             {
                 group = await CheckGroup(groupNo, null, true);
-                if (group.CampGroupState == 2)
+                if (group.CampGroupState == CampGroupStateDefinition.Run)
                 {
                     CheckErrors($"培训营[{group.Name}]已运行，不能操作！");
                 }
@@ -142,11 +142,11 @@ namespace GartaRix.TrainingEval
                 return;
             }
 
-            if (camp.CampState == 1)
+            if (camp.CampState == CampStateDefinition.New)
             {
                 CheckErrors("培训营未审核，请先通过审核后再试！");
             }
-            else if (camp.CampState == 9)
+            else if (camp.CampState == CampStateDefinition.End)
             {
                 CheckErrors("培训营已结束，不能操作！");
             }
@@ -196,13 +196,13 @@ namespace GartaRix.TrainingEval
         {
             if (groupNo == "none")
             {
-                var groups = await GroupRepository.GetAll().Where(a => a.CampNo == campNo && a.CampGroupState != 9)
+                var groups = await GroupRepository.GetAll().Where(a => a.CampNo == campNo && a.CampGroupState != CampGroupStateDefinition.End)
                       .OrderBy(a => a.Id).ToListAsync();
                 foreach (var group in groups)
                 {
                     await WriteLog(group.CampNo, group.Id, group.RoundIndex, "结束演练");
                     group.EngDate = group.EngDate ?? DateTime.Now;
-                    group.CampGroupState = 9;
+                    group.CampGroupState = CampGroupStateDefinition.End;
                     await GroupRepository.UpdateAsync(group);
                     await UnitOfWorkManager.Current.SaveChangesAsync();
                     this.ReloadPage(group.CampNo);
@@ -211,10 +211,10 @@ namespace GartaRix.TrainingEval
             else
             {
                 var group = await CheckGroup(groupNo);
-                if (group.CampGroupState != 9)
+                if (group.CampGroupState != CampGroupStateDefinition.End)
                 {
                     group.EngDate = group.EngDate ?? DateTime.Now;
-                    group.CampGroupState = 9;
+                    group.CampGroupState = CampGroupStateDefinition.End;
                     await GroupRepository.UpdateAsync(group);
                     await WriteLog(group.CampNo, groupNo, group.RoundIndex, "结束演练");
                     await UnitOfWorkManager.Current.SaveChangesAsync();
@@ -232,10 +232,10 @@ namespace GartaRix.TrainingEval
         public async Task EndCamp(string campNo)
         {
             var camp = await CampRepository.FirstOrDefaultAsync(a => a.Id == campNo);
-            if (camp != null && camp.CampState != 9)
+            if (camp != null && camp.CampState != CampStateDefinition.End)
             {
                 camp.EngDate = camp.EngDate ?? DateTime.Now;
-                camp.CampState = 9;
+                camp.CampState = CampStateDefinition.End;
                 await CampRepository.UpdateAsync(camp);
             }
         }
@@ -254,7 +254,7 @@ namespace GartaRix.TrainingEval
             if (groupNo == "none")
             {
                 camp = await CampRepository.FirstOrDefaultAsync(a => a.Id == campNo);
-                if (camp.CampState == 9)
+                if (camp.CampState == CampStateDefinition.End)
                 {
                     CheckErrors("演练已结束，不能操作");
                 }
@@ -262,7 +262,7 @@ namespace GartaRix.TrainingEval
                 foreach (var group in groups)
                 {
                     await WriteLog(group.CampNo, group.Id, group.RoundIndex, "结束演练");
-                    group.CampGroupState = 3;
+                    group.CampGroupState = CampGroupStateDefinition.Report;
                     group.EngDate = date;
                     group.TrainingMinute = (decimal)Convert.ToDateTime(group.StartDate).GetTimeSpanMinute(date);
                     await this.GroupRepository.UpdateAsync(group);
@@ -273,11 +273,11 @@ namespace GartaRix.TrainingEval
             {
                 var group = await this.CheckGroup(groupNo);
                 camp = group.CampInfo;
-                if (camp.CampState == 9)
+                if (camp.CampState == CampStateDefinition.End)
                 {
                     CheckErrors("演练已结束，不能操作");
                 }
-                group.CampGroupState = 3;
+                group.CampGroupState = CampGroupStateDefinition.Report;
                 group.EngDate = date;
                 group.TrainingMinute = (decimal)Convert.ToDateTime(group.StartDate).GetTimeSpanMinute(date);
                 await this.GroupRepository.UpdateAsync(group);
@@ -323,11 +323,11 @@ namespace GartaRix.TrainingEval
                 return;
             }
 
-            if (camp.CampState == 1)
+            if (camp.CampState == CampStateDefinition.New)
             {
                 this.CheckErrors("培训营未审核，请先通过审核后再试！");
             }
-            else if (camp.CampState == 9)
+            else if (camp.CampState == CampStateDefinition.End)
             {
                 this.CheckErrors("培训营已结束，不能操作！");
             }
@@ -386,11 +386,11 @@ namespace GartaRix.TrainingEval
                     CheckErrors($"未查询编号为【{campNo}】到培训营！");
                     return;
                 }
-                if (campInfo.CampState == 1)
+                if (campInfo.CampState == CampStateDefinition.New)
                 {
                     CheckErrors("培训营未审核，请先通过审核后再试！");
                 }
-                if (campInfo.CampState == 9)
+                if (campInfo.CampState == CampStateDefinition.End)
                 {
                     CheckErrors("培训营已结束！");
                 }
@@ -467,11 +467,11 @@ namespace GartaRix.TrainingEval
                     this.CheckErrors("未查询编号为【" + campNo + "】到培训营！");
                     return;
                 }
-                if (campInfo.CampState == 1)
+                if (campInfo.CampState == CampStateDefinition.New)
                 {
                     this.CheckErrors("培训营未审核，请先通过审核后再试！");
                 }
-                if (campInfo.CampState == 9)
+                if (campInfo.CampState == CampStateDefinition.End)
                 {
                     this.CheckErrors("培训营已结束！");
                 }
@@ -553,9 +553,9 @@ namespace GartaRix.TrainingEval
                 this.CheckErrors("未查询编号为【" + groupNo + "】到培训营！");
                 return null;
             }
-            if (group.CampGroupState == 9)
+            if (group.CampGroupState == CampGroupStateDefinition.End)
                 this.CheckErrors("培训营已结束，不能操作！");
-            else if (group.CampGroupState != 2 && !isStart)
+            else if (group.CampGroupState != CampGroupStateDefinition.Run && !isStart)
             {
                 this.CheckErrors("培训营未运行，不能操作！");
             }
@@ -656,7 +656,7 @@ namespace GartaRix.TrainingEval
                 this.CheckErrors("未查询编号为【" + log.GroupNo + "】到培训营！");
                 return;
             }
-            if (group.CampGroupState != 2)
+            if (group.CampGroupState != CampGroupStateDefinition.Run)
             {
                 this.CheckErrors("培训营未运行！");
             }
@@ -760,13 +760,13 @@ namespace GartaRix.TrainingEval
         public async Task ChangeState(string campNo, string groupNo, int groupState)
         {
             // 101演练就绪 102正在组建指挥部 103组建完成
-            if (groupState != 101 && groupState != 102 && groupState != 103)
+            if (groupState != CampGroupStateDefinition.Ready && groupState != CampGroupStateDefinition.HeadQuarterBuilding && groupState != CampGroupStateDefinition.HeadQuarterBuilded)
             {
                 this.CheckErrors("非法状态！");
             }
-            var text = groupState == 101 ? "演练已就绪" :
-                (groupState == 102 ? "正在组建指挥部" :
-                    (groupState == 103 ? "指挥部已组建" : ""));
+            var text = groupState == CampGroupStateDefinition.Ready ? "演练已就绪" :
+                (groupState == CampGroupStateDefinition.HeadQuarterBuilding ? "正在组建指挥部" :
+                    (groupState == CampGroupStateDefinition.HeadQuarterBuilded ? "指挥部已组建" : ""));
 
             CampGroupInfo group;
             if (groupNo == "none")
@@ -808,7 +808,7 @@ namespace GartaRix.TrainingEval
                 }));
             }
 
-            if (groupState == 101)
+            if (groupState == CampGroupStateDefinition.Ready)
             {
                 await this.UpdateStep(new StepDto
                 {
@@ -816,7 +816,7 @@ namespace GartaRix.TrainingEval
                     StepId = "0_1"
                 });
             }
-            else if (groupState == 102)
+            else if (groupState == CampGroupStateDefinition.HeadQuarterBuilding)
             {
                 await this.UpdateStep(new StepDto
                 {
@@ -837,7 +837,7 @@ namespace GartaRix.TrainingEval
             foreach (var gs in input)
             {
                 var group = await GroupRepository.FirstOrDefaultAsync(a => a.Id == gs.GroupNo);
-                if (group == null || group.CampGroupState == 1)
+                if (group == null || group.CampGroupState == CampGroupStateDefinition.New)
                 {
                     this.CheckErrors($"分组【{gs.GroupNo}】不在运行状态，不能操作");
                 }
@@ -947,7 +947,7 @@ namespace GartaRix.TrainingEval
                 await GroupRoleRepository.UpdateAsync(cgw);
             }
             await this.CurrentUnitOfWork.SaveChangesAsync();
-            group.CampGroupState = 103;
+            group.CampGroupState = CampGroupStateDefinition.HeadQuarterBuilded;
             await GroupRepository.UpdateAsync(group);
             await this.CurrentUnitOfWork.SaveChangesAsync();
             await this.CacheManager.GetCache("GroupInfoCache").RemoveAsync("Plan-" + input.GroupNo);
@@ -1025,7 +1025,7 @@ namespace GartaRix.TrainingEval
                 this.CheckErrors("未查询编号为【" + log.GroupNo + "】到培训营！");
                 return 0;
             }
-            if (group.CampGroupState != 2)
+            if (group.CampGroupState != CampGroupStateDefinition.Run)
             {
                 this.CheckErrors("培训营未运行！");
             }
@@ -1195,7 +1195,7 @@ namespace GartaRix.TrainingEval
         private async Task ChangGroupState(CampGroupInfo group, int groupState)
         {
             var camp = group.CampInfo;
-            if (group.CampGroupState == 2)
+            if (group.CampGroupState == CampGroupStateDefinition.Run)
             {
                 CheckErrors("培训营已运行！");
             }
@@ -1204,7 +1204,7 @@ namespace GartaRix.TrainingEval
                 CheckErrors("未查询编号为【" + group.CampNo + "】到培训营！");
                 return;
             }
-            if (camp.CampState == 1)
+            if (camp.CampState == CampStateDefinition.New)
             {
                 CheckErrors("培训营未审核，请先通过审核后再试！");
             }
@@ -1225,11 +1225,11 @@ namespace GartaRix.TrainingEval
                 this.CheckErrors("未查询编号为【" + no + "】到培训营！");
                 return null;
             }
-            if (camp.CampState == 1)
+            if (camp.CampState == CampStateDefinition.New)
             {
                 this.CheckErrors("培训营未审核，请先通过审核后再试！");
             }
-            if (camp.CampState == 9)
+            if (camp.CampState == CampStateDefinition.End)
             {
                 this.CheckErrors("培训营已结束！");
             }
