@@ -576,15 +576,15 @@ namespace GartaRix.TrainingEval
             var logs = await GlRepository.GetAllListAsync(a =>
                 a.GroupNo == group.Id &&
                 a.RoundIndex == group.RoundIndex &&
-                a.LogType == 2 &&
-                (a.LogState == 1 || a.LogState == 2 || a.LogState == 5)
+                a.LogType == LogTypeDefinition.SceneOperation &&
+                (a.LogState == LogStateDefinition.New || a.LogState == LogStateDefinition.Submit || a.LogState == LogStateDefinition.HasMatch)
             );
 
             if (logs.Any())
             {
                 foreach (var log in logs)
                 {
-                    log.LogState = log.LogState == 1 ? 4 : (log.LogState == 2 ? 3 : (log.LogState == 5 ? 6 : log.LogState));
+                    log.LogState = log.LogState == LogStateDefinition.New ? LogStateDefinition.NotSend : (log.LogState == LogStateDefinition.Submit ? LogStateDefinition.Send : (log.LogState == LogStateDefinition.HasMatch ? LogStateDefinition.HasSendMatch : log.LogState));
                     await GlRepository.UpdateAsync(log);
                 }
             }
@@ -613,9 +613,9 @@ namespace GartaRix.TrainingEval
             {
                 CampNo = group.CampNo,
                 GroupNo = input.GroupNo,
-                LogType = 2,
+                LogType = LogTypeDefinition.SceneOperation,
                 LogCommand = "角色处置情景",
-                LogState = 1,
+                LogState = LogStateDefinition.New,
                 LogScore = 0,
                 RoleName = input.BehaviorRole,
                 LogMessage = input.BehaviorWord,
@@ -630,7 +630,7 @@ namespace GartaRix.TrainingEval
                 GroupNo = group.Id,
                 RoleName = input.BehaviorRole,
                 Word = input.BehaviorWord,
-                LogState = 1
+                LogState = LogStateDefinition.New
             }));
         }
 
@@ -665,7 +665,7 @@ namespace GartaRix.TrainingEval
 
             bool checkRole = assessRole.UAndT() == "Y" && group.CampInfo.AssessRoleNames.IsNotEmpty();
 
-            log.LogState = 2;
+            log.LogState = LogStateDefinition.Submit;
             await this.GlRepository.UpdateAsync(log);
             var dto = new
             {
@@ -707,7 +707,7 @@ namespace GartaRix.TrainingEval
                 {
                     if (input.HandleContent.Contains(keyword))
                     {
-                        score += answer.Type == 1 ? 10 : -10;
+                        score += answer.Type == PhoneAnswerTypeDefinition.Right ? 10 : -10;
                         break;
                     }
                 }
@@ -990,7 +990,7 @@ namespace GartaRix.TrainingEval
                 this.CheckErrors($"未查询编号为【{input.No}】到培训营！");
                 return;
             }
-            await WriteLog(group.CampNo, input.No, group.RoundIndex, "手动记录", input.Msg,logType: 6);
+            await WriteLog(group.CampNo, input.No, group.RoundIndex, "手动记录", input.Msg,logType: LogTypeDefinition.Manual);
         }
 
         [AbpAllowAnonymous]
@@ -1004,7 +1004,7 @@ namespace GartaRix.TrainingEval
             }
             else
             {
-                await this.WriteLog(group.CampNo, input.No, group.RoundIndex, "专家评语", input.Msg, "", 0m, 5);
+                await this.WriteLog(group.CampNo, input.No, group.RoundIndex, "专家评语", input.Msg, "", 0m, LogTypeDefinition.ZhuanJia);
             }
         }
 
@@ -1085,7 +1085,7 @@ namespace GartaRix.TrainingEval
                 return null;
             }
             return await this.GlRepository.GetAll()
-                .Where(a => a.GroupNo == no && a.LogType == 2 && a.RoundIndex == group.RoundIndex && (a.LogState == 1 || a.LogState == 2 || a.LogState == 5)).OrderByDescending(a => a.Id)
+                .Where(a => a.GroupNo == no && a.LogType == LogTypeDefinition.SceneOperation && a.RoundIndex == group.RoundIndex && (a.LogState == LogStateDefinition.New || a.LogState == LogStateDefinition.Submit || a.LogState == LogStateDefinition.HasMatch)).OrderByDescending(a => a.Id)
                 .Select(a => new GroupRoleLogDto
                 {
                     Id = a.Id,
@@ -1106,7 +1106,7 @@ namespace GartaRix.TrainingEval
                 return null;
             }
             return await this.GlRepository.GetAll()
-                .Where(a => a.GroupNo == no && a.LogType == 2 && a.RoundIndex == group.RoundIndex).OrderByDescending(a => a.Id)
+                .Where(a => a.GroupNo == no && a.LogType == LogTypeDefinition.SceneOperation && a.RoundIndex == group.RoundIndex).OrderByDescending(a => a.Id)
                 .Select(a => new GroupRoleLogDto
                 {
                     Id = a.Id,
@@ -1127,7 +1127,7 @@ namespace GartaRix.TrainingEval
                 return null;
             }
             return await GlRepository.GetAll()
-                .Where(a => a.GroupNo == no && a.LogType == 2).OrderByDescending(a => a.Id)
+                .Where(a => a.GroupNo == no && a.LogType == LogTypeDefinition.SceneOperation).OrderByDescending(a => a.Id)
                 .Select(a => new GroupRoleLogDto
                 {
                     Id = a.Id,
@@ -1149,7 +1149,7 @@ namespace GartaRix.TrainingEval
             }
 
             return await GlRepository.GetAll()
-                .Where(a => a.GroupNo == no && a.LogType == 2 && a.RoleName == roleName)
+                .Where(a => a.GroupNo == no && a.LogType == LogTypeDefinition.SceneOperation && a.RoleName == roleName)
                 .OrderByDescending(a => a.Id)
                 .Select(a => new GroupRoleLogDto
                 {
@@ -1162,7 +1162,7 @@ namespace GartaRix.TrainingEval
         }
 
         private async Task WriteLog(string campNo, string groupNo, int round, string cmd, string logMsg = "", string role = "",
-            decimal score = 0, int? logType = 1)
+            decimal score = 0, int? logType = LogTypeDefinition.System)
         {
             var groupLog = new GroupLogInfo
             {
@@ -1172,14 +1172,14 @@ namespace GartaRix.TrainingEval
                 LogCommand = cmd,
                 LogMessage = logMsg,
                 RoleName = role,
-                LogType = logType ?? 1,
+                LogType = logType ?? LogTypeDefinition.System,
                 LogScore = score
             };
             await this.GlRepository.InsertAsync(groupLog);
             await this.CurrentUnitOfWork.SaveChangesAsync();
 
 
-            if (logType == 1)
+            if (logType == LogTypeDefinition.System)
             {
                 var group = await GroupRepository.FirstOrDefaultAsync(a => a.Id == groupNo);
                 IwbHubContext.Clients.Group(campNo).getSysLog(JsonObjectHelper.Obj2String(new
