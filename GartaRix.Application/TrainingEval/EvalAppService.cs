@@ -564,10 +564,10 @@ namespace GartaRix.TrainingEval
 
         private async Task ChangeLogState(string no)
         {
-            var campGourp = await GroupRepository.FirstOrDefaultAsync(a => a.Id == no);
-            if (campGourp != null)
+            var campGroup = await GroupRepository.FirstOrDefaultAsync(a => a.Id == no);
+            if (campGroup != null)
             {
-                await ChangeLogState(campGourp);
+                await ChangeLogState(campGroup);
             }
         }
 
@@ -777,7 +777,7 @@ namespace GartaRix.TrainingEval
                 foreach (var cgroup in groups)
                 {
                     group = cgroup;
-                    await ChangGroupState(group, groupState);
+                    await ChangeGroupState(group, groupState);
                     await this.CurrentUnitOfWork.SaveChangesAsync();
 
                     IwbHubContext.Clients.Group(campNo).getHeadquarter(JsonObjectHelper.Obj2String(new
@@ -797,7 +797,7 @@ namespace GartaRix.TrainingEval
                     return;
                 }
                 campNo = group.CampNo;
-                await ChangGroupState(group, groupState);
+                await ChangeGroupState(group, groupState);
                 await this.CurrentUnitOfWork.SaveChangesAsync();
                 this.ReloadPage(groupNo);
 
@@ -1192,7 +1192,7 @@ namespace GartaRix.TrainingEval
             }
         }
 
-        private async Task ChangGroupState(CampGroupInfo group, int groupState)
+        private async Task ChangeGroupState(CampGroupInfo group, int groupState)
         {
             var camp = group.CampInfo;
             if (group.CampGroupState == CampGroupStateDefinition.Run)
