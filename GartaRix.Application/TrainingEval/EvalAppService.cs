@@ -455,9 +455,8 @@ namespace GartaRix.TrainingEval
         [AuditLog("下一情景流节点")]
         public async Task NextFlowNode(string campNo, string groupNo)
         {
-            string url = "";
             var dataStr = "";
-            url = this.EngineApiUrl + "api/services/Engine/Run/NextGroupFlowNodes" + url;
+            var url = this.EngineApiUrl + "api/services/Engine/Run/NextGroupFlowNodes";
             CampGroupInfo group;
             if (groupNo == "none")
             {
