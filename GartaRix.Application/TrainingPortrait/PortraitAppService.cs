@@ -76,19 +76,19 @@ namespace GartaRix.TrainingPortrait
             }
             switch (input.Type)
             {
-                case (int)PortraitCjQuestionType.SceneResult:
+                case PortraitRemarkTypeDefinition.Scene:
                     entity.SceneRemark = input.Remark;
                     break;
-                case (int)PortraitCjQuestionType.SiGong:
+                case PortraitRemarkTypeDefinition.SiGong:
                     entity.SiGongRemark = input.Remark;
                     break;
-                case (int)PortraitCjQuestionType.WuLi:
+                case PortraitRemarkTypeDefinition.WuLi:
                     entity.WuLiRemark = input.Remark;
                     break;
-                case (int)PortraitCjQuestionType.ShortGeneral:
+                case PortraitRemarkTypeDefinition.Short:
                     entity.ShortRemark = input.Remark;
                     break;
-                case (int)PortraitCjQuestionType.ShortExpert:
+                case PortraitRemarkTypeDefinition.ZhuanJia:
                     entity.ZhuanJiaRemark = input.Remark;
                     break;
             }
@@ -101,19 +101,19 @@ namespace GartaRix.TrainingPortrait
             {
                 switch (input.Type)
                 {
-                    case (int)PortraitCjQuestionType.SceneResult:
+                    case PortraitRemarkTypeDefinition.Scene:
                         reportDto.SceneRemark = input.Remark;
                         break;
-                    case (int)PortraitCjQuestionType.SiGong:
+                    case PortraitRemarkTypeDefinition.SiGong:
                         reportDto.SiGongRemark = input.Remark;
                         break;
-                    case (int)PortraitCjQuestionType.WuLi:
+                    case PortraitRemarkTypeDefinition.WuLi:
                         reportDto.WuLiRemark = input.Remark;
                         break;
-                    case (int)PortraitCjQuestionType.ShortGeneral:
+                    case PortraitRemarkTypeDefinition.Short:
                         reportDto.ShortRemark = input.Remark;
                         break;
-                    case (int)PortraitCjQuestionType.ShortExpert:
+                    case PortraitRemarkTypeDefinition.ZhuanJia:
                         reportDto.ZhuanJiaRemark = input.Remark;
                         break;
                 }
@@ -203,10 +203,10 @@ namespace GartaRix.TrainingPortrait
 
                 dto.ReportEvalStrings = new List<ReportEvalString>
                     {
-                        new ReportEvalString((int)PortraitCjQuestionType.SiGong, entity.SiGongRemark),
-                        new ReportEvalString((int)PortraitCjQuestionType.WuLi, entity.WuLiRemark),
-                        new ReportEvalString((int)PortraitCjQuestionType.ShortGeneral, entity.ShortRemark),
-                        new ReportEvalString((int)PortraitCjQuestionType.ShortExpert, entity.ZhuanJiaRemark),
+                        new ReportEvalString(PortraitRemarkTypeDefinition.SiGong, entity.SiGongRemark),
+                        new ReportEvalString(PortraitRemarkTypeDefinition.WuLi, entity.WuLiRemark),
+                        new ReportEvalString(PortraitRemarkTypeDefinition.Short, entity.ShortRemark),
+                        new ReportEvalString(PortraitRemarkTypeDefinition.ZhuanJia, entity.ZhuanJiaRemark),
                     };
                 return dto;
             });
@@ -225,7 +225,7 @@ namespace GartaRix.TrainingPortrait
                     }
 
                     #region 演练命令次数
-                    var logs = await GlRepository.GetAllListAsync(a => a.GroupNo == group.Id && a.LogType == (int)GroupLogType.Exe && (a.LogState == 4 || a.LogState == 3 || a.LogState == 6));
+                    var logs = await GlRepository.GetAllListAsync(a => a.GroupNo == group.Id && a.LogType == LogTypeDefinition.SceneOperation && (a.LogState == LogStateDefinition.NotSend || a.LogState == LogStateDefinition.Send || a.LogState == LogStateDefinition.HasSendMatch));
                     entity.CmdCount = logs.Count;
                     //获取所有的角色名称
                     entity.RoleCount = logs.GroupBy(a => a.RoleName).Count();

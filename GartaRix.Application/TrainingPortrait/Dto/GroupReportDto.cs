@@ -114,7 +114,7 @@ namespace GartaRix.TrainingPortrait.Dto
             Content = content;
         }
         /// <summary>
-        /// 类型 TrainingEvalTypeEnum
+        /// 类型 PortraitRemarkTypeDefinition
         /// </summary>
         public int Type { get; set; }
         /// <summary>
