@@ -111,9 +111,9 @@ namespace GartaRix.TrainingPortrait
                 if (packageScene.BehaviorNos.IsNotEmpty())
                 {
                     var behaviorNos = packageScene.BehaviorNos.Split(',');
-                    foreach (var packageBehaviorInfo in behaviorNos)
+                    foreach (var behaviorNo in behaviorNos)
                     {
-                        var b = pkg.Behaviors?.FirstOrDefault(a => a.Id == packageBehaviorInfo);
+                        var b = pkg.Behaviors?.FirstOrDefault(a => a.Id == behaviorNo);
                         if (b != null)
                         {
                             var behavior = runningInfo.RunBehaviorInfos?.FirstOrDefault(a => a.Path == b.Path);
