@@ -13,8 +13,8 @@ namespace GartaRix.TrainingPortrait.Dto
     public class GroupReportDto : EntityDto<string>
     {
         /// <summary>
-        /// Has no summary, unlike the other fields. It sits beside CampName and Name as a separate
-        /// display label for the report.
+        /// Name of the camp's package. It sits beside CampName and Name as a separate display
+        /// label for the report.
         /// </summary>
         public string PackageName { get; set; }
         /// <summary>
