@@ -28,6 +28,7 @@ using Abp.Timing;
 using GartaRix.BasicInfo;
 using GartaRix.BasicInfo.PhoneQuestion.Dto;
 using WeEngine.CommonDto.WeInfo;
+using GartaRix.Configuration;
 using GartaRix.Configuration.Cache;
 using GartaRix.TrainingCamp.Dto.Package;
 using IwbZero.Authorization.Base;
@@ -340,7 +341,7 @@ namespace GartaRix.TrainingCamp
                     CampNo = input.CampNo,
                     Id = input.CampNo + "_" + StringHelper.LeftPad(i, 3, "0"),
                     Name = string.Format("第{0}组", i),
-                    CampGroupState = (int)CampState.Init,
+                    CampGroupState = CampGroupStateDefinition.New,
                 };
                 await GroupRepository.InsertAsync(campGroupInfo);
             }

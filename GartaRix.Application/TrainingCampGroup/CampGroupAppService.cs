@@ -16,6 +16,7 @@ using IwbZero.AppServiceBase;
 using IwbZero.Auditing;
 using IwbZero.ToolCommon.StringModel;
 using GartaRix.Authorization;
+using GartaRix.Configuration;
 using GartaRix.TrainingCamp;
 using GartaRix.TrainingCamp.Dto;
 using GartaRix.TrainingCampGroup.Dto;
@@ -80,16 +81,16 @@ namespace GartaRix.TrainingCampGroup
             {
                 CheckErrors("未查询编号为【" + input.CampNo + "】到培训营！");
             }
-            // Groups change only while the camp is in state 1 or 2.
-            if (campInfo.CampState != 1 && campInfo.CampState != 2)
+            // Groups change only while the camp is in the New or Audit state.
+            if (campInfo.CampState != CampStateDefinition.New && campInfo.CampState != CampStateDefinition.Audit)
             {
                 CheckErrors("培训营已运行(或结束)，不能再操作！");
             }
             // The number must be taken before the insert, because the key comes from the highest
             // existing group number.
             input.Id =  await GetGroupNo(input.CampNo);
-            // New groups always start in state 1, the state Update and Delete require.
-            input.CampGroupState = 1;
+            // New groups always start as New, the state Update and Delete require.
+            input.CampGroupState = CampGroupStateDefinition.New;
             await CreateEntity(input, true);
         }
 
@@ -101,7 +102,7 @@ namespace GartaRix.TrainingCampGroup
             {
                 CheckErrors("未查询编号为【" + input.CampNo + "】到培训营！");
             }
-            if (campInfo.CampState != 1 && campInfo.CampState != 2)
+            if (campInfo.CampState != CampStateDefinition.New && campInfo.CampState != CampStateDefinition.Audit)
             {
                 CheckErrors("培训营已运行(或结束)，不能再操作！");
             }
@@ -115,8 +116,8 @@ namespace GartaRix.TrainingCampGroup
                 return;
             }
 
-            // Only groups still in state 1 may be edited.
-            if (entity.CampGroupState != 1)
+            // Only groups still in the New state may be edited.
+            if (entity.CampGroupState != CampGroupStateDefinition.New)
             {
                 CheckErrors("新建状态的培训营才能修改！");
             }
@@ -133,8 +134,8 @@ namespace GartaRix.TrainingCampGroup
                 CheckErrors("未查询编号为【" + input.Id + "】到分组！");
                 return;
             }
-            // Only groups in state 1 may be deleted.
-            if (entity.CampGroupState != 1)
+            // Only groups in the New state may be deleted.
+            if (entity.CampGroupState != CampGroupStateDefinition.New)
             {
                 CheckErrors("新建状态的培训营才能删除！");
             }
