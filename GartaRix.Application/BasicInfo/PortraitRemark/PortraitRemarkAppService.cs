@@ -13,6 +13,7 @@ using IwbZero.ToolCommon.StringModel;
 using System.Web.Mvc;
 using Abp.Authorization;
 using GartaRix.BasicInfo.PortraitRemark.Dto;
+using GartaRix.Configuration;
 using GartaRix.TrainingCamp;
 using System.Linq;
 using Abp.Auditing;
@@ -186,17 +187,17 @@ namespace GartaRix.BasicInfo.PortraitRemark
         public async Task<List<PortraitRemarkDto>> GetRemarkByType(int type, string no)
         {
             var remarkList = new List<PortraitRemarkDto>();
-            if (type == 5)
+            if (type == PortraitRemarkTypeDefinition.ZhuanJia)
             {
                 // Log entries are shaped as remark DTOs. Id 0 marks them as not being stored
                 // presets.
-                remarkList =await GlRepository.GetAll().Where(a => a.GroupNo == no && a.LogType == 5)
+                remarkList =await GlRepository.GetAll().Where(a => a.GroupNo == no && a.LogType == LogTypeDefinition.ZhuanJia)
                     .Select(a => new PortraitRemarkDto()
                     {
                         Id = 0,
                         Name = "专家评语",
                         RemarkContent = a.LogMessage,
-                        RemarkType = 5
+                        RemarkType = PortraitRemarkTypeDefinition.ZhuanJia
                     }).ToListAsync();
             }
             else {
@@ -206,13 +207,13 @@ namespace GartaRix.BasicInfo.PortraitRemark
                 // no number gives just the type 2 presets.
                 if (no.IsNotEmpty())
                 {
-                    var teacherRemarkList = await GlRepository.GetAll().Where(a => a.GroupNo == no && a.LogType == 6)
+                    var teacherRemarkList = await GlRepository.GetAll().Where(a => a.GroupNo == no && a.LogType == LogTypeDefinition.Manual)
                         .Select(a => new PortraitRemarkDto()
                         {
                             Id = 0,
                             Name = "手动记录",
                             RemarkContent = a.LogMessage,
-                            RemarkType = 6
+                            RemarkType = PortraitRemarkTypeDefinition.ManualLog
                         }).ToListAsync();
                     // Manual notes always come after the presets, so presets keep their own order
                     // at the front of the list.
