@@ -282,8 +282,7 @@ namespace GartaRix.TrainingCamp
         [AbpAuthorize("Pages.TrainMg.CampMg.Query")]
         public override async Task<CampInfo> GetEntityById(string id)
         {
-            var entity = await Repository.FirstOrDefaultAsync(a => a.Id == id);
-            return entity;
+            return await Repository.FirstOrDefaultAsync(a => a.Id == id);
         }
 
         [DisableAuditing]
@@ -540,9 +539,8 @@ namespace GartaRix.TrainingCamp
         {
             CampInfo entity = await CheckEntity(no);
 
-            List<TrainingRoleGroupDto> roleGroupAll = null;
             var roleGroups = await GroupRoleRepository.GetAllListAsync();
-            roleGroupAll = roleGroups.MapTo<List<TrainingRoleGroupDto>>();
+            var roleGroupAll = roleGroups.MapTo<List<TrainingRoleGroupDto>>();
 
             var selectedGroupNos = await CrgRepository.GetAll().Where(a => a.CampNo == entity.Id).Select(a => a.RoleGroupNo).ToListAsync();
 

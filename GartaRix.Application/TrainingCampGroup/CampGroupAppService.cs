@@ -241,8 +241,7 @@ namespace GartaRix.TrainingCampGroup
             index++;
             // Pads to three digits, e.g. 8 becomes "008"; numbers above 999 are longer than three
             // digits.
-            var result = prefix + StringHelper.LeftPad(index, 3, "0");
-            return result;
+            return prefix + StringHelper.LeftPad(index, 3, "0");
         }
 
 

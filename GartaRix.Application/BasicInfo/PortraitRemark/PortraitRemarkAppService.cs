@@ -163,8 +163,7 @@ namespace GartaRix.BasicInfo.PortraitRemark
         public override async Task<PortraitRemarkInfo> GetEntityById(int id)
         {
             // Returns null when no row has this id; MapToEntityDto then receives null.
-            var entity = await Repository.FirstOrDefaultAsync(a => a.Id == id);
-            return entity;
+            return await Repository.FirstOrDefaultAsync(a => a.Id == id);
         }
 
         [DisableAuditing]
