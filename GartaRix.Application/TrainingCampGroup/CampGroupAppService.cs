@@ -171,22 +171,22 @@ namespace GartaRix.TrainingCampGroup
         [DisableAuditing]
         public override async Task<CampGroupDto> GetDto(EntityDto<string> input)
         {
-            var camp = await GetEntity(input);
-            return MapToEntityDto(camp);
+            var entity = await GetEntity(input);
+            return MapToEntityDto(entity);
         }
         [AbpAuthorize("Pages.TrainMg.GroupMg.Query")]
         [DisableAuditing]
         public override async Task<CampGroupDto> GetDtoById(string id)
         {
-            var camp = await GetEntityById(id);
-            return MapToEntityDto(camp);
+            var entity = await GetEntityById(id);
+            return MapToEntityDto(entity);
         }
         [AbpAuthorize("Pages.TrainMg.GroupMg.Query")]
         [DisableAuditing]
         public override async Task<CampGroupDto> GetDtoByNo(string no)
         {
-            var camp = await GetEntityByNo(no);
-            return MapToEntityDto(camp);
+            var entity = await GetEntityByNo(no);
+            return MapToEntityDto(entity);
         }
         [AbpAuthorize("Pages.TrainMg.GroupMg.Query")]
         [DisableAuditing]
@@ -226,15 +226,15 @@ namespace GartaRix.TrainingCampGroup
             {
                 // Soft-deleted groups are counted too, so a deleted number is never given out
                 // again.
-                var key = await Repository.GetAll().Where(a => a.CampNo == campNo).OrderByDescending(a => a.Id)
+                var lastGroup = await Repository.GetAll().Where(a => a.CampNo == campNo).OrderByDescending(a => a.Id)
                 .FirstOrDefaultAsync();
                
 
-                if (key != null)
+                if (lastGroup != null)
                 {
                     // Reads the digits after the prefix; from "C1_007" it gets 7, so the next is
                     // 8.
-                    index = StringHelper.ValI(key.Id.Substring(prefix.Length));
+                    index = StringHelper.ValI(lastGroup.Id.Substring(prefix.Length));
                 }
             }
 

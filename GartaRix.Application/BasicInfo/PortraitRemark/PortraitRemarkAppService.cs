@@ -50,7 +50,7 @@ namespace GartaRix.BasicInfo.PortraitRemark
         [DisableAuditing]
         public override async Task<List<SelectListItem>> GetSelectList()
         {
-            var schoolList = await Repository.GetAllListAsync();
+            var remarkList = await Repository.GetAllListAsync();
             List<SelectListItem> selectList = new List<SelectListItem>();
             selectList.Add(new SelectListItem()
             {
@@ -58,9 +58,9 @@ namespace GartaRix.BasicInfo.PortraitRemark
                 Value = "",
                 Selected = true
             });
-            foreach (var schoolModel in schoolList)
+            foreach (var remark in remarkList)
             {
-                selectList.Add(new SelectListItem() { Value = schoolModel.Id.ToString(), Text = schoolModel.Name });
+                selectList.Add(new SelectListItem() { Value = remark.Id.ToString(), Text = remark.Name });
             }
 
             return selectList;
@@ -69,11 +69,11 @@ namespace GartaRix.BasicInfo.PortraitRemark
         [DisableAuditing]
         public override async Task<string> GetSelectStr()
         {
-            var schoolList = await Repository.GetAllListAsync();
+            var remarkList = await Repository.GetAllListAsync();
             string selectStr = "<option value=\"\" selected>请选择...</option>";
-            foreach (var schoolModel in schoolList)
+            foreach (var remark in remarkList)
             {
-                selectStr += "<option value=\"" + schoolModel.Id + "\">" + System.Net.WebUtility.HtmlEncode(schoolModel.Name) + "</option>";
+                selectStr += "<option value=\"" + remark.Id + "\">" + System.Net.WebUtility.HtmlEncode(remark.Name) + "</option>";
             }
             return selectStr;
         }
@@ -112,13 +112,13 @@ namespace GartaRix.BasicInfo.PortraitRemark
             // number of matches rather than the size of one page.
             var query = CreateFilteredQuery(input);
             var filterModel = ApplyFilter<PortraitRemarkInfo>(query, input);
-            var countAsync = await AsyncQueryableExecuter.CountAsync(filterModel);
+            var totalCount = await AsyncQueryableExecuter.CountAsync(filterModel);
             filterModel = ApplySorting(filterModel, input);
             filterModel = ApplyPaging(filterModel, input);
             var entities = await AsyncQueryableExecuter.ToListAsync(filterModel);
 
             return new PagedResultDto<PortraitRemarkDto>(
-                countAsync,
+                totalCount,
                 entities.Select(MapToEntityDto).ToList()
             );
 
@@ -200,8 +200,8 @@ namespace GartaRix.BasicInfo.PortraitRemark
                     }).ToListAsync();
             }
             else {
-                var groupList = await Repository.GetAllListAsync(a => a.RemarkType == type);
-                remarkList = groupList.Select(MapToEntityDto).ToList();
+                var presetList = await Repository.GetAllListAsync(a => a.RemarkType == type);
+                remarkList = presetList.Select(MapToEntityDto).ToList();
                 // With an empty group number only the presets come back. For example, type 2 with
                 // no number gives just the type 2 presets.
                 if (no.IsNotEmpty())

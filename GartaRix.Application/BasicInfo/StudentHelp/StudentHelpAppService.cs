@@ -123,11 +123,11 @@ namespace GartaRix.BasicInfo.StudentHelp
 
             query = ApplySorting(query, input);
             query = ApplyPaging(query, input);
-            var entitys = await AsyncQueryableExecuter.ToListAsync(query);
+            var entities = await AsyncQueryableExecuter.ToListAsync(query);
 
             return new PagedResultDto<StudentHelpDto>(
                 totalCount,
-                entitys.Select(MapToEntityDto).ToList()
+                entities.Select(MapToEntityDto).ToList()
             );
         }
 

@@ -183,11 +183,11 @@ namespace GartaRix.BasicInfo.TrainingRoleGroup
 
             query = ApplySorting(query, input);
             query = ApplyPaging(query, input);
-            var entitys = await AsyncQueryableExecuter.ToListAsync(query);
+            var entities = await AsyncQueryableExecuter.ToListAsync(query);
 
             return new PagedResultDto<TrainingRoleGroupDto>(
                 totalCount,
-                entitys.Select(Map2Dto).ToList()
+                entities.Select(Map2Dto).ToList()
             );
         }
 
