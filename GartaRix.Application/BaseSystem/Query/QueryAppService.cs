@@ -21,6 +21,7 @@ using GartaRix.BaseSystem.Query.Dto;
 using GartaRix.BaseSystem.Users.Dto;
 using GartaRix.BasicInfo.PhoneQuestion.Dto;
 using GartaRix.BasicInfo.TrainingRoleGroup.Dto;
+using GartaRix.Configuration;
 using GartaRix.Configuration.Cache;
 using GartaRix.TrainingCamp.Dto;
 using static GartaRix.TrainingCamp.StepList;
@@ -452,7 +453,7 @@ namespace GartaRix.BaseSystem.Query
 		/// <returns></returns>
 		public async Task<List<int>> GetQuestionLogs(string no)
 		{
-			var infos = await GlRepository.GetAll().Where(a=>a.GroupNo==no && a.LogCommand == "电话提问" && string.IsNullOrEmpty(a.ExtendInfo4)).Select(a=>a.Id).ToListAsync();
+			var infos = await GlRepository.GetAll().Where(a=>a.GroupNo==no && a.LogCommand == LogCommandDefinition.PhoneQuestion && string.IsNullOrEmpty(a.ExtendInfo4)).Select(a=>a.Id).ToListAsync();
 			return infos;
 		}
 
@@ -620,9 +621,9 @@ namespace GartaRix.BaseSystem.Query
 			}
 			return await GlRepository.GetAll()
 					.Where(a => a.GroupNo == no
-					            && a.LogType == 2
+					            && a.LogType == LogTypeDefinition.SceneOperation
 					            && a.RoundIndex == group.RoundIndex
-					            && (a.LogState == 1 || a.LogState == 2 || a.LogState == 5))
+					            && (a.LogState == LogStateDefinition.New || a.LogState == LogStateDefinition.Submit || a.LogState == LogStateDefinition.HasMatch))
 					.OrderByDescending(a => a.Id)
 					.Select(a =>
 							new GroupRoleLogDto
@@ -654,7 +655,7 @@ namespace GartaRix.BaseSystem.Query
 			}
 			return await GlRepository.GetAll()
 					.Where(a => a.GroupNo == no
-					            && (a.LogType == 2))
+					            && (a.LogType == LogTypeDefinition.SceneOperation))
 					.OrderByDescending(a => a.Id)
 					.Select(a =>
 							new GroupRoleLogDto
@@ -677,7 +678,7 @@ namespace GartaRix.BaseSystem.Query
 		{
 			return await GlRepository.GetAllIncluding(a => a.CampGroupInfo)
 					.Where(a => a.CampNo == no
-					            && (a.LogType == 1))
+					            && (a.LogType == LogTypeDefinition.System))
 					.OrderBy(a => a.Id)
 					.Select(a =>
 							new QueryLogDto
@@ -982,7 +983,7 @@ namespace GartaRix.BaseSystem.Query
 		{
 			var dtos = await GlRepository.GetAllIncluding(a => a.CampGroupInfo)
 				.Where(a => a.CampNo == no
-				            && (a.LogType == 2))
+				            && (a.LogType == LogTypeDefinition.SceneOperation))
 				.Select(a =>
 					new GroupRoleLogDto
 					{
@@ -996,8 +997,8 @@ namespace GartaRix.BaseSystem.Query
 				{
 					GroupNo = a.Key,
 					GroupName = a.FirstOrDefault()?.GroupName,
-					Matched = a.Count(s => s.LogState == 5 || s.LogState == 6),
-					NotMatched = a.Count(s => s.LogState == 3 || s.LogState == 2)
+					Matched = a.Count(s => s.LogState == LogStateDefinition.HasMatch || s.LogState == LogStateDefinition.HasSendMatch),
+					NotMatched = a.Count(s => s.LogState == LogStateDefinition.Send || s.LogState == LogStateDefinition.Submit)
 				}).ToList();
 
 			//添加未开始记录的小组
@@ -1027,7 +1028,7 @@ namespace GartaRix.BaseSystem.Query
 		/// <returns></returns>
 		public async Task<StepInfo> GetCampStep(string no)
 		{
-			var log = await GlRepository.GetAll().Where(a => a.CampNo == no && a.LogCommand == "演练阶段更新").OrderByDescending(a => a.CreationTime).FirstOrDefaultAsync();
+			var log = await GlRepository.GetAll().Where(a => a.CampNo == no && a.LogCommand == LogCommandDefinition.Step).OrderByDescending(a => a.CreationTime).FirstOrDefaultAsync();
 			return log == null ? null : JsonObjectHelper.Str2Obj<StepInfo>(log.LogMessage);
 		}
 
