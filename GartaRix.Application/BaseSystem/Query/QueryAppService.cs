@@ -706,15 +706,15 @@ namespace GartaRix.BaseSystem.Query
 			var nodes = await CacheMangerEx.GetGroupRunningInfo(CacheManager, no, GroupRepository);
 			if (nodes != null)
 			{
-				foreach (var chk in (nodes.Children ?? new List<RoundDataNode>()).Where(a => a.IsStart).OrderBy(a => a.Id))
+				foreach (var round in (nodes.Children ?? new List<RoundDataNode>()).Where(a => a.IsStart).OrderBy(a => a.Id))
 				{
-					foreach (var chj in (chk.Children ?? new List<BlockDataNode>()).Where(a => a.IsStart).OrderBy(a => a.Id))
+					foreach (var block in (round.Children ?? new List<BlockDataNode>()).Where(a => a.IsStart).OrderBy(a => a.Id))
 					{
-						foreach (var id in (chj.Children ?? new List<FlowDataNode>()).Where(a => a.IsStart).OrderBy(a => a.Id))
+						foreach (var flow in (block.Children ?? new List<FlowDataNode>()).Where(a => a.IsStart).OrderBy(a => a.Id))
 						{
-							foreach (var gs in (id.Children ?? new List<FlowNodeDataNode>()).Where(a => a.IsStart).OrderBy(a => a.Id))
+							foreach (var flowNode in (flow.Children ?? new List<FlowNodeDataNode>()).Where(a => a.IsStart).OrderBy(a => a.Id))
 							{
-								list = await GetSceneFromNode(list, gs, no);
+								list = await GetSceneFromNode(list, flowNode, no);
 							}
 						}
 					}
