@@ -169,8 +169,7 @@ namespace GartaRix.BaseSystem.Query
 		/// <returns></returns>
 		public async Task<string> GetCampGroupStateSelectStr()
 		{
-			var str = await StatesManager.GetSelectListStrAsync("CampGroup", "State");
-			return str;
+			return await StatesManager.GetSelectListStrAsync("CampGroup", "State");
 		}
 
 
@@ -453,8 +452,7 @@ namespace GartaRix.BaseSystem.Query
 		/// <returns></returns>
 		public async Task<List<int>> GetQuestionLogs(string no)
 		{
-			var infos = await GlRepository.GetAll().Where(a=>a.GroupNo==no && a.LogCommand == LogCommandDefinition.PhoneQuestion && string.IsNullOrEmpty(a.ExtendInfo4)).Select(a=>a.Id).ToListAsync();
-			return infos;
+			return await GlRepository.GetAll().Where(a=>a.GroupNo==no && a.LogCommand == LogCommandDefinition.PhoneQuestion && string.IsNullOrEmpty(a.ExtendInfo4)).Select(a=>a.Id).ToListAsync();
 		}
 
 		/// <summary>
@@ -475,9 +473,7 @@ namespace GartaRix.BaseSystem.Query
 		/// <returns></returns>
 		public async Task<List<string>> GetStuHelpStrByCamp(string no)
 		{
-			var infos = await CampHelpRepository.GetAllIncluding(a=>a.HelpInfo).Where(a => a.CampNo == no).Select(a => a.HelpInfo.Id).ToListAsync();
-		
-			return infos;
+			return await CampHelpRepository.GetAllIncluding(a=>a.HelpInfo).Where(a => a.CampNo == no).Select(a => a.HelpInfo.Id).ToListAsync();
 		}
 
 		/// <summary>
