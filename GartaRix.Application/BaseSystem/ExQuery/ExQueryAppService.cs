@@ -43,12 +43,12 @@ namespace GartaRix.BaseSystem.ExQuery
             var date = DateTime.Now.AddHours(-2);
             var today = DateTime.Today;
 
-            // All three login figures count only attempts whose Result is 1.
+            // All three login figures count only attempts whose Result is Success.
             var userInfo = new StatisticUserDto
             {
-                TotalLogin = await _userLoginRepository.CountAsync(a => (int)a.Result == 1), //总登录量
-                TodayLogin = await _userLoginRepository.CountAsync(a => (int)a.Result == 1 && a.CreationTime >= today), //今日登录量
-                Online = await _userLoginRepository.CountAsync(a => (int)a.Result == 1 && a.CreationTime >= date),//在线
+                TotalLogin = await _userLoginRepository.CountAsync(a => a.Result == AbpLoginResultType.Success), //总登录量
+                TodayLogin = await _userLoginRepository.CountAsync(a => a.Result == AbpLoginResultType.Success && a.CreationTime >= today), //今日登录量
+                Online = await _userLoginRepository.CountAsync(a => a.Result == AbpLoginResultType.Success && a.CreationTime >= date),//在线
                 Playing = await _campGroupRepository.CountAsync(a => a.CampGroupState != CampGroupState.InDesign && a.CampGroupState != CampGroupState.Closing && a.CampGroupState != CampGroupState.InPause),//训练中
             };
 
