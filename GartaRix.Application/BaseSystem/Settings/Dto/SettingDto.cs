@@ -65,7 +65,7 @@ namespace GartaRix.BaseSystem.Settings.Dto
         /// <summary>
         /// 值
         /// </summary>
-        [StringLength(2147483647)]
+        [StringLength(int.MaxValue)]
         public virtual string Value { get; set; }
 
         /// <summary>
