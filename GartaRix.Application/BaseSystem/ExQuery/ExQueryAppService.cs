@@ -49,7 +49,7 @@ namespace GartaRix.BaseSystem.ExQuery
                 TotalLogin = await _userLoginRepository.CountAsync(a => a.Result == AbpLoginResultType.Success), //总登录量
                 TodayLogin = await _userLoginRepository.CountAsync(a => a.Result == AbpLoginResultType.Success && a.CreationTime >= today), //今日登录量
                 Online = await _userLoginRepository.CountAsync(a => a.Result == AbpLoginResultType.Success && a.CreationTime >= date),//在线
-                Playing = await _campGroupRepository.CountAsync(a => a.CampGroupState != CampGroupState.InDesign && a.CampGroupState != CampGroupState.Closing && a.CampGroupState != CampGroupState.InPause),//训练中
+                Playing = await _campGroupRepository.CountAsync(a => a.CampGroupState != CampGroupStateDefinition.New && a.CampGroupState != CampGroupStateDefinition.End && a.CampGroupState != CampGroupStateDefinition.Error),//训练中
             };
 
             // Raise Online to at least Playing, then TodayLogin to at least Online. For example,
@@ -61,8 +61,8 @@ namespace GartaRix.BaseSystem.ExQuery
             var campInfo = new StatisticCampDto
             {
                 CampCount = await _campRepository.CountAsync(a => a.CampState != CampStateDefinition.New),//训练营数量
-                PlayCount = await _campGroupRepository.CountAsync(a => a.CampGroupState != CampGroupState.InDesign), //已有项目数（不是草稿）
-                TodayPlayCount = await _campGroupRepository.CountAsync(a => a.CampGroupState != CampGroupState.InDesign && a.CreationTime >= today), //已有项目数（不是草稿）
+                PlayCount = await _campGroupRepository.CountAsync(a => a.CampGroupState != CampGroupStateDefinition.New), //已有项目数（不是草稿）
+                TodayPlayCount = await _campGroupRepository.CountAsync(a => a.CampGroupState != CampGroupStateDefinition.New && a.CreationTime >= today), //已有项目数（不是草稿）
             };
 
             // Participants are estimated at 5 per group, so 12 groups give 60.
@@ -73,8 +73,8 @@ namespace GartaRix.BaseSystem.ExQuery
             var playingCamp = await _campGroupRepository.GetAllIncluding(a => a.CampInfo).Where(a =>
             a.CampInfo != null
             && (a.CampInfo.CampState == CampStateDefinition.Audit || a.CampInfo.CampState == CampStateDefinition.Run)
-            && a.CampGroupState != CampGroupState.Closing
-            && a.CampGroupState != CampGroupState.InPause)
+            && a.CampGroupState != CampGroupStateDefinition.End
+            && a.CampGroupState != CampGroupStateDefinition.Error)
                 .Select(a => new PlayingCampDto { No = a.Id, Name = a.CampInfo.Name + " - " + a.Name })
                 .ToListAsync();
             // Urls are added after ToListAsync because Entity Framework cannot translate
