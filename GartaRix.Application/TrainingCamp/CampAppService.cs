@@ -161,10 +161,10 @@ namespace GartaRix.TrainingCamp
         public override async Task Create(CampCreateDto input)
         {
             // The id is taken from the record id generator before any help rows are written,
-            // because those rows reference it as CampNo. The state always starts at Init, whatever
+            // because those rows reference it as CampNo. The state always starts at New, whatever
             // the caller sent.
             input.Id = await AppGuidManager.GetNextRecordIdAsync(DataLibType.Camp);
-            input.CampState = (int)CampState.Init;
+            input.CampState = CampStateDefinition.New;
             if (input.AssessRoleNames.IsEmpty())
                 input.AssessAuto = false;
             if (input.StuHelp.IsNotEmpty())
@@ -194,7 +194,7 @@ namespace GartaRix.TrainingCamp
             // Approval is gated on two pieces of configuration: the camp must already have
             // behavior tags and at least one role plan link. Both checks run against the stored
             // entity, before the update is applied.
-            if (input.CampState == (int)CampState.Approved)
+            if (input.CampState == CampStateDefinition.Audit)
             {
                 if (entity.EvalBehaviorTags.IsEmpty())
                     CheckErrors("请先配置好行为评估标签，再通过审核！");
@@ -589,7 +589,7 @@ namespace GartaRix.TrainingCamp
         #region 私有方法
 
         /// <summary>
-        /// Looks up a camp by id and refuses to go on unless it is still in the Init or Approved
+        /// Looks up a camp by id and refuses to go on unless it is still in the New or Audit
         /// state. Every edit, grouping, attachment, tag and role operation passes through here, so
         /// a camp in any other state is locked against all of them. The return after CheckErrors
         /// only matters if CheckErrors does not throw.
@@ -602,7 +602,7 @@ namespace GartaRix.TrainingCamp
                 CheckErrors("未查询编号为【" + no + "】到培训营！");
                 return null;
             }
-            if (entity.CampState != (int)CampState.Init && entity.CampState != (int)CampState.Approved)
+            if (entity.CampState != CampStateDefinition.New && entity.CampState != CampStateDefinition.Audit)
                 CheckErrors("培训营已运行，不能操作！");
 
             return entity;

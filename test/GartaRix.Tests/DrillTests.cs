@@ -3,6 +3,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Abp.Runtime.Caching;
+using GartaRix.Configuration;
 using GartaRix.Configuration.Cache;
 using GartaRix.TrainingCamp;
 using Newtonsoft.Json.Linq;
@@ -74,7 +75,7 @@ namespace GartaRix.Tests
             var drill = await Drill.StartAsync(_host);
             var g = drill.GroupNos[0];
             var camp = await _host.Ok(Get, "camp", "GetDtoById", "id=" + drill.CampNo);
-            Assert.Equal((int)CampState.Running, (int)camp["campState"]);
+            Assert.Equal(CampStateDefinition.Run, (int)camp["campState"]);
             Assert.NotNull((DateTime?)camp["startDate"]);
             Assert.Equal("1_1", (string)(await _host.Ok(Get, "query", "GetCampStep", "no=" + drill.CampNo))["id"]);
             Assert.Equal(drill.GroupNos, Drill.Rows<GroupLogInfo>(_host, q => q.Where(a => a.CampNo == drill.CampNo && a.LogCommand == "开始演练"))

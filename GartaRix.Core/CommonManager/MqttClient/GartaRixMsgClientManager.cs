@@ -246,17 +246,17 @@ namespace GartaRix.CommonManager.MqttClient
             if (group != null)
             {
                 DateTime time = DateTime.Now;
-                group.CampGroupState = CampGroupState.Starting;
+                group.CampGroupState = CampGroupStateDefinition.Run;
                 group.StartDate = time;
                 GroupRepository.Update(group);
                 // Saved before the camp check so the group's new state is stored even if the camp
                 // update fails.
                 UnitOfWorkManager.Current.SaveChanges();
-                // Only the first group to start moves the camp to Running and stamps its start
+                // Only the first group to start moves the camp to Run and stamps its start
                 // date. Later groups keep that date and skip the camp-wide reload.
-                if (group.CampInfo.CampState != (int)CampState.Running)
+                if (group.CampInfo.CampState != CampStateDefinition.Run)
                 {
-                    group.CampInfo.CampState = (int)CampState.Running;
+                    group.CampInfo.CampState = CampStateDefinition.Run;
                     group.CampInfo.StartDate = time;
                     CampRepository.Update(group.CampInfo);
                     UnitOfWorkManager.Current.SaveChanges();
@@ -419,7 +419,7 @@ namespace GartaRix.CommonManager.MqttClient
                     var glInfo = GlRepository.FirstOrDefault(a => a.Id == logId);
                     if (glInfo != null)
                     {
-                        glInfo.LogState = (int)GroupLogState.ScoreReceived;
+                        glInfo.LogState = LogStateDefinition.HasMatch;
                         GlRepository.Update(glInfo);
                     }
                 }
@@ -490,7 +490,7 @@ namespace GartaRix.CommonManager.MqttClient
                             GroupNo = groupNo,
                             RoundIndex = group.RoundIndex == 0 ? 1 : group.RoundIndex,
                             LogCommand = LogCommandDefinition.PhoneQuestion,
-                            LogType = (int)GroupLogType.Answer,
+                            LogType = LogTypeDefinition.Phone,
                             LogMessage = "",
                             ExtendInfo1 = map.PhoneQuestionNo,
                             ExtendInfo2 = scene.No,
