@@ -290,7 +290,7 @@ namespace GartaRix.TrainingCamp
         public override async Task<CampInfo> GetEntityByNo(string no)
         {
             // Lookup by number needs a key field name. Without one it fails instead of querying.
-            if (KeyFiledName.IsEmpty())
+            if (KeyFieldName.IsEmpty())
                 ThrowError("NoKeyFieldName", true);
             return await base.GetEntityByNo(no);
         }

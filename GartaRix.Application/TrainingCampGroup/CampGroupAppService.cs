@@ -205,7 +205,7 @@ namespace GartaRix.TrainingCampGroup
         public override async Task<CampGroupInfo> GetEntityByNo(string no)
         {
             // Fails early when no key field is set, before calling the base lookup.
-            if (string.IsNullOrEmpty(KeyFiledName))
+            if (string.IsNullOrEmpty(KeyFieldName))
             {
                 ThrowError("NoKeyFieldName", true);
             }

@@ -8,7 +8,7 @@ namespace GartaRix.Configuration
         /// <summary>
         /// 超级
         /// </summary>
-        public const int Supper = 0;
+        public const int Super = 0;
         /// <summary>
         /// 系统
         /// </summary>

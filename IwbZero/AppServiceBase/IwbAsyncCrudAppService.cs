@@ -28,11 +28,11 @@ namespace IwbZero.AppServiceBase
         where TUpdateInput : IEntityDto<TPrimaryKey>
     {
         /// <param name="repository">实体仓储</param>
-        /// <param name="keyFiledName">系统编码属性名，GetEntityByNo 按它查询；为空时不能按编码查询</param>
-        protected IwbAsyncCrudAppService(IRepository<TEntity, TPrimaryKey> repository, string keyFiledName)
+        /// <param name="keyFieldName">系统编码属性名，GetEntityByNo 按它查询；为空时不能按编码查询</param>
+        protected IwbAsyncCrudAppService(IRepository<TEntity, TPrimaryKey> repository, string keyFieldName)
             : base(repository)
         {
-            KeyFiledName = keyFiledName;
+            KeyFieldName = keyFieldName;
             LocalizationSourceName = "IwbZero";
             AppGuidManager = NullAppGuidManager.Instance;
         }
@@ -42,7 +42,7 @@ namespace IwbZero.AppServiceBase
         /// </summary>
         protected abstract bool KeyIsAuto { get; set; }
 
-        protected string KeyFiledName { get; }
+        protected string KeyFieldName { get; }
 
         public ICacheManager CacheManager { get; set; }
 
@@ -100,16 +100,16 @@ namespace IwbZero.AppServiceBase
         }
 
         /// <summary>
-        /// 按 KeyFiledName 指定的属性查询实体，未找到时返回 null
+        /// 按 KeyFieldName 指定的属性查询实体，未找到时返回 null
         /// </summary>
         public virtual async Task<TEntity> GetEntityByNo(string no)
         {
-            if (string.IsNullOrEmpty(KeyFiledName))
+            if (string.IsNullOrEmpty(KeyFieldName))
             {
                 ThrowError("NoKeyFieldName");
             }
             var param = Expression.Parameter(typeof(TEntity), "a");
-            var member = Expression.Property(param, KeyFiledName);
+            var member = Expression.Property(param, KeyFieldName);
             object value;
             try
             {

@@ -193,7 +193,7 @@ namespace GartaRix.BasicInfo.PhoneQuestion
         public override async Task<PhoneQuestionInfo> GetEntityByNo(string no)
         {
             // Fails early when no key field name is set rather than querying the base with no key.
-            if (string.IsNullOrEmpty(KeyFiledName))
+            if (string.IsNullOrEmpty(KeyFieldName))
             {
                 ThrowError("NoKeyFieldName");
             }

@@ -172,7 +172,7 @@ namespace GartaRix.BasicInfo.PortraitRemark
         {
             // Lookup by number needs a key field name; without one the call stops with an error
             // before querying.
-            if (KeyFiledName.IsEmpty())
+            if (KeyFieldName.IsEmpty())
             {
                 ThrowError("NoKeyFieldName", true);
             }

@@ -182,7 +182,7 @@ namespace GartaRix.BasicInfo.StudentHelp
         public async override Task<StudentHelpInfo> GetEntityByNo(string no)
         {
             // Lookup by code is refused when no key field name is configured.
-            if (string.IsNullOrEmpty(KeyFiledName)) ThrowError("NoKeyFieldName", true);
+            if (string.IsNullOrEmpty(KeyFieldName)) ThrowError("NoKeyFieldName", true);
             return await base.GetEntityByNo(no);
         }
         #endregion

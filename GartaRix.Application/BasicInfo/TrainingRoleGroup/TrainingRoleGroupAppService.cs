@@ -265,7 +265,7 @@ namespace GartaRix.BasicInfo.TrainingRoleGroup
         {
             // Lookup by system code depends on a key field name; without one the call raises an
             // error instead of querying.
-            if (string.IsNullOrEmpty(KeyFiledName)) ThrowError("NoKeyFieldName", true);
+            if (string.IsNullOrEmpty(KeyFieldName)) ThrowError("NoKeyFieldName", true);
             return await base.GetEntityByNo(no);
         }
 

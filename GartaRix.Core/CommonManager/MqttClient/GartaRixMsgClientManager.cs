@@ -598,9 +598,9 @@ namespace GartaRix.CommonManager.MqttClient
             if (_scenePushes.ContainsKey(no))
             {
                 pusher = _scenePushes[no];
-                // A handler is attached only while the pusher has none (NeedHandel), so each push
+                // A handler is attached only while the pusher has none (NeedHandle), so each push
                 // reaches the pages once.
-                if (pusher.NeedHandel)
+                if (pusher.NeedHandle)
                 {
                     pusher.SendMsg += (msg) =>
                     {

@@ -60,7 +60,7 @@ namespace GartaRix.CommonManager.MqttClient
         /// <summary>
         /// 尚无处理者：消息只能排队
         /// </summary>
-        public bool NeedHandel => SendMsg == null;
+        public bool NeedHandle => SendMsg == null;
 
         public bool Start()
         {
