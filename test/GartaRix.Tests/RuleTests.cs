@@ -23,15 +23,15 @@ using Xunit;
 namespace GartaRix.Tests
 {
     /// <summary>
-    /// Slips in the first commit's code that gave wrong results, each through the service or manager that shows it.
+    /// Rules and error paths the jobs rest on, each through the service or manager that shows it.
     /// </summary>
     [Collection("Host")]
-    public class SlipTests
+    public class RuleTests
     {
         private static readonly HttpMethod Get = HttpMethod.Get, Post = HttpMethod.Post;
         private readonly HostFixture _host;
 
-        public SlipTests(HostFixture host)
+        public RuleTests(HostFixture host)
         {
             _host = host;
         }
@@ -82,19 +82,19 @@ namespace GartaRix.Tests
 
             var refused = await Assert.ThrowsAsync<UserFriendlyException>(() => Data.InUow(_host, async () =>
             {
-                await manager.FileUpload(data, "Download/SlipTests", name, "exe");
+                await manager.FileUpload(data, "Download/RuleTests", name, "exe");
                 return 0;
             }));
             Assert.Contains(name + ".exe", refused.Message);
             Assert.Contains(allowed, refused.Message);
-            Assert.False(File.Exists(Path.Combine(AppContext.BaseDirectory, "Download/SlipTests/" + name + ".exe")));
+            Assert.False(File.Exists(Path.Combine(AppContext.BaseDirectory, "Download/RuleTests/" + name + ".exe")));
 
             await Data.InUow(_host, async () =>
             {
-                await manager.FileUpload(data, "Download/SlipTests", name, "txt");
+                await manager.FileUpload(data, "Download/RuleTests", name, "txt");
                 return 0;
             });
-            Assert.Equal("hello", File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Download/SlipTests/" + name + ".txt")));
+            Assert.Equal("hello", File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Download/RuleTests/" + name + ".txt")));
         }
 
         #endregion
